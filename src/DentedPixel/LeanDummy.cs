@@ -1,0 +1,7 @@
+namespace DentedPixel {
+    /// <summary>
+    /// Empty class with no members; nothing here uses it.
+    /// </summary>
+    public class LeanDummy {
+    }
+}

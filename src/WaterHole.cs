@@ -1,0 +1,156 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class WaterHole : MonoBehaviour
+{
+    public Text numText;
+
+    public GameObject waterHoleTips;
+    public Text infoText;
+    public float value;
+    public Sprite[] WaterHoleSArray;
+
+
+    /// <summary>
+    /// Consume speeds are per immature apple and per grass patch, used once per
+    /// water_consume_interval seconds.
+    /// </summary>
+    public class WaterHoleParams
+    {
+        public float water_pool;
+        public float water_consume_interval;
+        public float fruit_water_consume_speed;
+        public float grass_water_consume_speed;
+    }
+
+    WaterHoleParams _params;
+
+    public  void  Init(WaterHoleParams m_params)
+    {
+        // While the tutorial runs the pool keeps whatever it showed and neither drains nor
+        // refreshes.
+        if (HelpUI.StepNum < HelpUI.HelpState.FINISH)
+        {
+            //新手引导阶段，水池不需要更新
+            return;
+        }
+        _params = m_params;
+        // Cancels the earlier drain loop so repeated Init calls do not stack timers.
+        LeanTween.cancel(gameObject);
+        SetData(_params.water_pool);
+        CheckConsumeWater();
+    }
+
+    /// <summary>
+    /// The repeating drain only starts if at least one interval's worth is available. When a tick
+    /// cannot pay the full amount, the loop stops and nothing partial is taken.
+    /// </summary>
+    void CheckConsumeWater()
+    {
+        if(_params.water_pool >= GetConsumeWater())
+        {
+            LeanTween.delayedCall(gameObject, _params.water_consume_interval, () =>
+            {
+                float tempWC = GetConsumeWater();
+                if (_params.water_pool >= tempWC)
+                {
+                    _params.water_pool = _params.water_pool - tempWC;
+                }
+                else
+                {
+                    LeanTween.cancel(gameObject);
+                }
+                SetData(_params.water_pool);
+            }).setRepeat(-1);
+        }
+    }
+
+    float GetConsumeWater()
+    {
+        return (GameMain.GetInstance().GetImmatureAppleNum() * _params.fruit_water_consume_speed + GameMain.GetInstance().GetGrassCount()*_params.grass_water_consume_speed);
+       
+    }
+
+    public void OpenTips()
+    {
+        LeanTween.cancel(waterHoleTips);
+        waterHoleTips.SetActive(true);
+        LeanTween.delayedCall(waterHoleTips,2f, delegate ()
+        {
+            waterHoleTips.SetActive(false);
+        });
+    }
+
+    public void SetData(float _num)
+    {
+        numText.text = Constant.WaterNumFormat((decimal)_num);
+        value = _num;
+        // Apples stop growing as soon as the pool cannot cover a single interval's use.
+        if (GetConsumeWater() > _num)
+        {
+            GameMain.GetInstance().StopGrowAllApples();
+        }
+        else
+        {
+            GameMain.GetInstance().StartGrowAllApples();
+        }
+
+        if (GetConsumeWater() > _num)
+        {
+            ShowTips3();
+        }
+        else if (!GameMain.GetInstance().HasWaterForApplesGrow()&&_num!=0)
+        {
+            Constant.CountDownTimer(infoText.gameObject, GetWaterRemainingUseTime(), (float s) => {
+                infoText.text = "水滴不足！\n" + Constant.FormatTime(s) + "后停止生长";
+                if (s <= 0) {
+                    ShowTips3();
+                }
+            }, true);
+        } else if (GameMain.GetInstance().HasWaterDrop() && _num != 0)
+        {
+            Constant.CountDownTimer(infoText.gameObject, GetWaterRemainingUseTime(), (float s) => {
+                infoText.text = "水滴剩余：" + Constant.WaterNumFormat((decimal)_num)  + "\n剩余可用：" + Constant.FormatTime(s);
+                if (s <= 0)
+                {
+                    ShowTips3();
+                }
+            } ,true);
+        }
+        if (GameMain.GetInstance().HasWaterForApplesGrow())
+        {
+           gameObject.GetComponent<Image>().sprite = WaterHoleSArray[2];
+        }
+        else if (_num <= 0)
+        {
+            gameObject.GetComponent<Image>().sprite = WaterHoleSArray[0];
+        }
+        else
+        {
+            gameObject.GetComponent<Image>().sprite = WaterHoleSArray[1];
+        }
+
+
+    }
+
+
+    public void ShowTips3()
+    {
+        infoText.text = "水滴不足！\n请收集水滴！";
+    }
+
+
+    /// <summary>
+    /// Seconds until the pool runs dry. With a pool of 30, interval 60 and use 10, this gives 30 ×
+    /// 6 = 180 s.
+    /// </summary>
+    float GetWaterRemainingUseTime()
+    {
+        return _params.water_pool * (_params.water_consume_interval / GetConsumeWater());
+    }
+
+    public void RefreshUI(JSONObject jo)
+    {
+
+    }
+}
