@@ -20,4 +20,5 @@ public class EventDef
     public static readonly string REFRESH_TURNTABLE_DATA = "--refresh-turntable-data--";
     public static readonly string LOAD_TURNTABLE_DATA_SUCCESS = "--load-turntable-data-success--";
     public static readonly string NATIVE_TASK_SUCCESS = "--native-task-success--";
+    public static readonly string HELP_OVER = "--help-over--";
 }

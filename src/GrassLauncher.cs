@@ -72,7 +72,7 @@ public class GrassLauncher : MonoBehaviour
 
     public void Refresh(List<GameData.GrassesItem> jo) {
         // Until tutorial step 10 every grass stays hidden and no countdown starts.
-        if (HelpUI.StepNum < 10)
+        if (HelpUI.StepNum < HelpUI.HelpState.HelpOver)
         {
             foreach (var item in jo)
             {

@@ -29,7 +29,7 @@ public class SunLauncher : MonoBehaviour
     /// <param name="m_Params"></param>
     public void StartContinuaCreateSunshine(SunLauncherParams m_Params)
     {
-        if (HelpUI.StepNum < 10) return;
+        if (HelpUI.StepNum < HelpUI.HelpState.HelpOver) return;
         _params = m_Params;
         StopContinuaCreateSunshine();
         // The first drop waits out what remains of the current interval, e.g. sun_second 60 with

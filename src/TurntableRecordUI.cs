@@ -21,7 +21,7 @@ public class TurntableRecordUI : MonoBehaviour
 		});
 
 		// A failed request is ignored, so the list keeps whatever rows it showed last time.
-		RequestUtils.Request<JSONObject>("game/wheel/history", null, res =>
+		RequestUtils.Request("game/wheel/history", null, res =>
 		{
 			RenderTurntableRecordItems(res);
 		}, (errCode, err) => { });

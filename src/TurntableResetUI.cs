@@ -61,7 +61,7 @@ public class TurntableResetUI : MonoBehaviour
 
 	private void ResetTurntable()
 	{
-		RequestUtils.Request<JSONObject>("wheel/reset", null, res =>
+		RequestUtils.Request("wheel/reset", null, res =>
 		{
 			GameCtrl.GetInstance().OpenToastUI("已为您重置抽奖周期，请记得按时来抽奖哦", "");
 			// On success a refresh event is emitted so the wheel screen reloads its data before

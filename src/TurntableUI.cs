@@ -386,7 +386,7 @@ public class TurntableUI : MonoBehaviour
 
 	private void DoLottery()
 	{
-		RequestUtils.Request<JSONObject>("game/wheel/lottery", null, res =>
+		RequestUtils.Request("game/wheel/lottery", null, res =>
 		{
 			StartRun(res);
 		}, (errCode, err) =>

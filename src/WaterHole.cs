@@ -29,7 +29,7 @@ public class WaterHole : MonoBehaviour
     {
         // While the tutorial runs the pool keeps whatever it showed and neither drains nor
         // refreshes.
-        if (HelpUI.StepNum < HelpUI.HelpState.FINISH)
+        if (HelpUI.StepNum < HelpUI.HelpState.HelpOver)
         {
             //新手引导阶段，水池不需要更新
             return;

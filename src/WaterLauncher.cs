@@ -25,7 +25,7 @@ public class WaterLauncher : MonoBehaviour
 
     public void StartContinuaCreateWater(WaterLauncherParams m_Params)
     {
-        if (HelpUI.StepNum < HelpUI.HelpState.FINISH)
+        if (HelpUI.StepNum < HelpUI.HelpState.HelpOver)
         {
             //新手引导阶段，水滴产生器不需要更新
             return;
