@@ -35,6 +35,8 @@ public class CashDataManager
         RequestUtils.Request("pay/info", null, (JSONObject res) => {
             this._cashData = res;
             EventBus.GetInstance().Emit(EventDef.LOAD_CASH_DATA_SUCCESS, this._cashData);
+            EventBus.GetInstance().Emit(EventDef.UPDATE_USER_MONEY, res["money"].f);
+            EventBus.GetInstance().Emit(EventDef.UPDATE_MONEY_EXCHANGE_RATE, res["rate"].i);
 
         },(int errorCode, string err) => {
             UnityEngine.Debug.Log("加载提现数据失败：" + err);

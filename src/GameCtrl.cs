@@ -371,10 +371,11 @@ public class GameCtrl : MonoBehaviour
 
 
     /// <summary>
-    /// Both arguments are ignored; the panel is only shown.
+    /// Init runs before the panel is shown, as for the other reward popups.
     /// </summary>
     public void OpenTurntableCompleteUI(JSONObject rewardInfo, JSONObject plateItem)
     {
+        turntableCompleteUI.GetComponent<TurntableCompleteUI>().Init(rewardInfo, plateItem);
         turntableCompleteUI.gameObject.SetActive(true);
     }
 
@@ -624,6 +625,7 @@ public class GameCtrl : MonoBehaviour
         }
         CloseCurrentMenu();
         myInfoUI.SetActive(true);
+        EventBus.GetInstance().Emit(EventDef.REFRESH_CASH_DATA);
         currentMenuStatus = (int)MenuStatus.MYINFO;
         myInfoBtn.GetComponent<Image>().sprite = myInfoBtnImgH;
     }

@@ -70,6 +70,7 @@ public class RedEnvelopeUI : MonoBehaviour
     //拆开红包按钮
     void OnClickOpenREBtn()
     {
+        DoOpenRE();
     }
 
     /// <summary>

@@ -64,5 +64,6 @@ public class SettingUI : MonoBehaviour
     void Signout()
     {
         Debug.Log("-----------Signout");
+        MySentManager.GetInstance().LogOut();
     }
 }

@@ -65,7 +65,7 @@ public class TurntableUI : MonoBehaviour
 		// LOAD_TURNTABLE_DATA_SUCCESS arrives.
 		if (jo == null)
 		{
-			EventBus.GetInstance().Emit(EventDef.REFRESH_TASK_DATA, null);
+			EventBus.GetInstance().Emit(EventDef.REFRESH_TURNTABLE_DATA, null);
 		}
 		else
 		{
@@ -403,7 +403,7 @@ public class TurntableUI : MonoBehaviour
 		int index = 1;
 		for (int i = 0; i < arraySpin.Count; i++)
 		{
-			if (arraySpin[i].i == spinId)
+			if (arraySpin[i]["id"].i == spinId)
 			{
 				index = i;
 				break;

@@ -10,9 +10,9 @@ public class WXLoadingUI : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // The login button has an empty handler, so clicking it does nothing here.
         wxBtn.onClick.AddListener(() =>
         {
+            MySentManager.GetInstance().LoginWX();
         });
 
         userAgreementBtn.onClick.AddListener(() =>

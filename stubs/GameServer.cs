@@ -1,12 +1,14 @@
 // Stand-in for the game's server. It runs in process and is reached only through the Android shell
-// stand-in (requestNet). It keeps one player's state in memory; its clock is UnityEngine.Time.time
-// (game seconds) added to a fixed start epoch, so waiting in the player moves it. Timestamps are unix
+// stand-in (requestNet). It keeps one player's state, saved after each request to GameServerState.json in
+// the working folder, as a server keeps it across restarts of the app; its clock is UnityEngine.Time.time
+// (game seconds) added to a fixed start epoch, and a saved state's clock goes on from where it stopped. Timestamps are unix
 // seconds, grow_time and left_time are seconds. Replies are {"code":0,"data":...,"msg":""} or a
 // non-zero code with a message.
 // Setting: STUB_WHEEL_SEED (int) seeds the lucky wheel's Random (unseeded when absent).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -70,8 +72,11 @@ namespace Stubs.Server
             public long LastAdPacket;
         }
 
+        const string StateFile = "GameServerState.json";
         static readonly object Gate = new object();
         static Player P;
+        /// <summary>Server time at game time 0.</summary>
+        static long ClockBase = Epoch;
         static Random WheelRandom;
 
         /// <summary>Starts over with a fresh player at the current game time.</summary>
@@ -80,8 +85,7 @@ namespace Stubs.Server
             lock (Gate)
             {
                 long now = Now();
-                string seed = Environment.GetEnvironmentVariable("STUB_WHEEL_SEED");
-                WheelRandom = int.TryParse(seed, out int s) ? new Random(s) : new Random();
+                SeedWheel();
                 var p = new Player { Start = now, SimTime = now, Day = DayOf(now), Water = 2000, Sun = 20, Bags = 10, CaskFruit = 2 };
                 // One apple ripe, the others at different stages; fruit_3 is 30 s from its next stage.
                 double[] grows = { GrowTotal, 12000, 5370, 1000, 3000 };
@@ -102,13 +106,15 @@ namespace Stubs.Server
         {
             lock (Gate)
             {
-                if (P == null) Reset();
+                if (P == null) Load();
                 long now = Now();
                 try
                 {
                     JObject p = ParseParams(paramsJson);
                     Touch(now);
-                    return Reply(0, Dispatch(route ?? "", p, now), "");
+                    JToken data = Dispatch(route ?? "", p, now);
+                    File.WriteAllText(StateFile, JsonConvert.SerializeObject(P));
+                    return Reply(0, data, "");
                 }
                 catch (ServerError e)
                 {
@@ -165,7 +171,26 @@ namespace Stubs.Server
 
         // ---- clock and the farm's own rules ----
 
-        static long Now() => Epoch + (long)Math.Floor(UnityEngine.Time.time);
+        static long Now() => ClockBase + (long)Math.Floor(UnityEngine.Time.time);
+
+        /// <summary>The saved player, with the clock going on from its last request; a fresh one when none is saved.</summary>
+        static void Load()
+        {
+            if (!File.Exists(StateFile))
+            {
+                Reset();
+                return;
+            }
+            P = JsonConvert.DeserializeObject<Player>(File.ReadAllText(StateFile));
+            ClockBase = P.SimTime - (long)Math.Floor(UnityEngine.Time.time);
+            SeedWheel();
+        }
+
+        static void SeedWheel()
+        {
+            string seed = Environment.GetEnvironmentVariable("STUB_WHEEL_SEED");
+            WheelRandom = int.TryParse(seed, out int s) ? new Random(s) : new Random();
+        }
 
         /// <summary>Local time as the game shows a server timestamp (Constant.TimeStampToDateTime).</summary>
         static DateTime Local(long ts) =>
