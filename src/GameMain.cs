@@ -86,6 +86,8 @@ public class GameMain : MonoBehaviour
         waterHole.GetComponent<Button>().onClick.AddListener(waterHole.OpenTips);
 
         AudioCtrl.GetInstance().PlayBGMAudio();
+        // 主页在加载前打开：第一次打开会先关再开主页，放在加载后会停掉杂草的倒计时
+        GameCtrl.GetInstance().OpenHomeUI();
         GameCtrl.GetInstance().OpenLoadingUI();
         LoadTree(OnFirstLoad);
     }
@@ -93,7 +95,6 @@ public class GameMain : MonoBehaviour
     void OnFirstLoad()
     {
         GameCtrl.GetInstance().CloseLoadingUI();
-        GameCtrl.GetInstance().OpenHomeUI();
         // 第一次启动：防沉迷（协议）界面，不同意则退出
         if (PlayerPrefs.GetInt("isProtocolOK", 0) != 1)
         {
@@ -192,7 +193,8 @@ public class GameMain : MonoBehaviour
                 isFastLoad = true,
             });
 
-            if (GetGrassCount() > 0)
+            // 刚除掉的草在动画结束前还显示着，所以也要看数据里是否有长出的草
+            if (GetGrassCount() > 0 && root.grasses.Exists(g => g.left_time <= 0))
             {
                 ShowRedDotCutGrass();
             }

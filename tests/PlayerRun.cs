@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json.Linq;
+using Xunit;
 
 /// <summary>Drives the player as a user would: a command script on standard input, its output read back.</summary>
 public static class PlayerRun
@@ -36,6 +38,27 @@ public static class PlayerRun
         string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
         return output + err.Result;
+    }
+
+    /// <summary>Asserts each part appears in the output, each after the one before.</summary>
+    public static void InOrder(string output, params string[] parts)
+    {
+        int at = 0;
+        foreach (string p in parts)
+        {
+            int i = output.IndexOf(p, at, StringComparison.Ordinal);
+            Assert.True(i >= 0, "missing, or out of order: " + p + "\n--- output ---\n" + output);
+            at = i + p.Length;
+        }
+    }
+
+    /// <summary>Sets the server stand-in's saved player in the phone's folder, as hours of play would have left it.</summary>
+    public static void EditServer(string dir, Action<JObject> edit)
+    {
+        string file = Path.Combine(dir, "GameServerState.json");
+        JObject p = JObject.Parse(File.ReadAllText(file));
+        edit(p);
+        File.WriteAllText(file, p.ToString());
     }
 
     /// <summary>A first start on a new phone: agree to the guidelines and play the tutorial to its end.</summary>
