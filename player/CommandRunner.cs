@@ -139,7 +139,22 @@ namespace Player
             if (path == r.name) return r;
             if (!path.StartsWith(r.name + "/")) return null;
             Transform t = r.transform.Find(path.Substring(r.name.Length + 1));
+            if (path.Contains('#')) t = FindNth(r.transform, path.Substring(r.name.Length + 1));
             return t == null ? null : t.gameObject;
+        }
+
+        /// <summary>As Transform.Find, where a part "name#N" is the N-th (from 0) of the children called name
+        /// (rows cloned from one prefab share a name).</summary>
+        static Transform FindNth(Transform t, string path)
+        {
+            foreach (string part in path.Split('/'))
+            {
+                int hash = part.LastIndexOf('#'), n = 0;
+                string name = hash >= 0 && int.TryParse(part.Substring(hash + 1), out n) ? part.Substring(0, hash) : part;
+                t = Enumerable.Range(0, t.childCount).Select(t.GetChild).Where(c => c.name == name).Skip(n).FirstOrDefault();
+                if (t == null) return null;
+            }
+            return t;
         }
 
         GameObject Resolve(string path, TextWriter output)

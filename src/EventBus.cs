@@ -24,9 +24,9 @@ public class EventBus
     public void Emit(string eventName, object eventData = null)
     {
         if (_map.ContainsKey(eventName)) {
-            // ForEach runs over the live list, so a listener that adds or removes a listener for
-            // the same event during Emit makes it throw.
-            _map[eventName].ForEach(x => (x as Action<object>)?.Invoke(eventData));
+            // A copy is run, so a listener may add or remove listeners for the same event during
+            // Emit (as TaskSpecialUI does when it closes on NATIVE_TASK_SUCCESS).
+            new List<Action<object>>(_map[eventName]).ForEach(x => (x as Action<object>)?.Invoke(eventData));
         }
     }
 

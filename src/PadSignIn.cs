@@ -78,6 +78,8 @@ public class PadSignIn : MonoBehaviour
         this.btnSignIn.GetComponent<Image>().sprite = this.spBgSignIn;
         this.btnSignIn.GetComponent<Image>().SetNativeSize();
         this.btnSignIn.enabled = true;
+        // The list refreshes while the tab is open, so the last Init's listener goes first.
+        this.btnSignIn.onClick.RemoveAllListeners();
         this.btnSignIn.onClick.AddListener(() => { this.ToSignIn(signInInfo); });
     }
 

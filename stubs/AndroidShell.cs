@@ -4,7 +4,7 @@
 // the way UnitySendMessage does, to the object "MySentManager", method OnMessageReceive.
 // Settings (environment variables, read at each call): STUB_APPROVE=1 approve (review) mode,
 // STUB_SIGNED_IN=1 signed in at start, STUB_AD_SKIP=1 ad videos are skipped, STUB_LOGIN_FAIL=1 WeChat
-// sign-in fails, STUB_NO_AD_PERMISSION=1 the phone's ad permission is off.
+// sign-in fails, STUB_NO_AD_PERMISSION=1 the phone's ad permission is off (the active-app one until requested).
 using System;
 using System.IO;
 using Newtonsoft.Json;
@@ -27,7 +27,7 @@ namespace com.meltadex.game.pgdd
         static bool _activeAppAdPermission;
         static string _avatarUrl;
 
-        /// <summary>Back to the start state: signed in as STUB_SIGNED_IN says, no active-app permission.</summary>
+        /// <summary>Back to the start state: signed in as STUB_SIGNED_IN says, active-app permission unless STUB_NO_AD_PERMISSION.</summary>
         public static void Reset()
         {
             _started = false;
@@ -40,7 +40,7 @@ namespace com.meltadex.game.pgdd
             if (_started) return;
             _started = true;
             _signedIn = Setting("STUB_SIGNED_IN");
-            _activeAppAdPermission = false;
+            _activeAppAdPermission = !Setting("STUB_NO_AD_PERMISSION");
         }
 
         static bool SignedIn { get { EnsureStarted(); return _signedIn; } }

@@ -13,6 +13,8 @@ namespace Stubs.Server
         {
             public string Pos, Name, ActionType, Action;
             public int Target, Cycles;
+            /// <summary>reward_type, how ReceiveUI claims it: 1 ad then single, 2 doubled after an ad or free, 3 direct.</summary>
+            public int RewardType = 2;
             public bool ShowCycle, Daily = true;
             public JObject Reward;
         }
@@ -28,11 +30,11 @@ namespace Stubs.Server
             new TaskDef { Pos = "task_watch_ad", Name = "观看1次视频", ActionType = "game", Action = "watch_ad", Target = 1, Cycles = 5,
                 ShowCycle = true, Reward = new JObject { ["water"] = 100 } },
             new TaskDef { Pos = "task_special", Name = "体验推荐应用", ActionType = "app", Action = "special", Target = 1, Cycles = 3,
-                ShowCycle = true, Reward = new JObject { ["sun"] = 20, ["pay_sign"] = 1 } },
+                ShowCycle = true, RewardType = 3, Reward = new JObject { ["sun"] = 20, ["pay_sign"] = 1 } },
             new TaskDef { Pos = "task_share", Name = "分享给好友", ActionType = "app", Action = "share", Target = 1, Cycles = 1,
-                Reward = new JObject { ["bag"] = 5 } },
+                RewardType = 1, Reward = new JObject { ["bag"] = 5 } },
             new TaskDef { Pos = "task_ad_authorize", Name = "开启广告授权", ActionType = "app_one_time", Action = "ad_authorize", Target = 1,
-                Cycles = 1, Daily = false, Reward = new JObject { ["fruit"] = 2 } },
+                Cycles = 1, Daily = false, RewardType = 3, Reward = new JObject { ["fruit"] = 2 } },
         };
 
         static readonly JObject[] SignDays =
@@ -74,7 +76,9 @@ namespace Stubs.Server
                     ["status"] = s.Status,
                     ["show_cycle_count"] = t.ShowCycle ? 1 : 0,
                     ["cycle_count"] = s.CyclesLeft,
-                    ["tips"] = "",
+                    // The special task's tips tell why no app offer could be added (STUB_NO_OFFER=1).
+                    ["tips"] = t.Action == "special" && Environment.GetEnvironmentVariable("STUB_NO_OFFER") == "1"
+                        ? "暂无可体验的应用，请稍后再试" : "",
                     ["reward"] = t.Reward.DeepClone(),
                     ["config"] = new JObject { ["count"] = t.Target, ["action_type"] = t.ActionType, ["action"] = t.Action },
                 });
@@ -119,19 +123,19 @@ namespace Stubs.Server
         static JObject RewardConfig(string pos)
         {
             if (pos == WheelPos && P.WheelPending != null) return (JObject)P.WheelPending.DeepClone();
-            JObject reward = ClaimableReward(pos, out bool direct);
+            JObject reward = ClaimableReward(pos, out int rewardType);
             return new JObject
             {
                 ["reward"] = reward.DeepClone(),
-                ["ad"] = new JObject { ["reward_type"] = direct ? 3 : 2 },
+                ["ad"] = new JObject { ["reward_type"] = rewardType },
                 ["rate"] = TaskRate,
                 ["pos"] = pos,
             };
         }
 
-        static JObject ClaimableReward(string pos, out bool direct)
+        static JObject ClaimableReward(string pos, out int rewardType)
         {
-            direct = false;
+            rewardType = 2;
             int sign = SignIndex(pos);
             if (sign >= 0)
             {
@@ -144,7 +148,7 @@ namespace Stubs.Server
             int status = P.Tasks[t.Pos].Status;
             if (status == 0) throw Fail(1, "任务未完成");
             if (status == 2) throw Fail(1, "奖励已领取");
-            direct = t.ActionType == "app_one_time";
+            rewardType = t.RewardType;
             return t.Reward;
         }
 
@@ -161,8 +165,8 @@ namespace Stubs.Server
                 if (rate > 1) PayWheel((JObject)pending["reward"], rate - 1);
                 return new JObject { ["pos"] = pos, ["reward"] = pending["reward"].DeepClone(), ["rate"] = rate };
             }
-            JObject reward = ClaimableReward(pos, out bool direct);
-            if (direct) rate = 1;
+            JObject reward = ClaimableReward(pos, out int rewardType);
+            if (rewardType != 2) rate = 1;
             Pay(reward, rate);
             int sign = SignIndex(pos);
             if (sign >= 0)

@@ -4,7 +4,8 @@
 // (game seconds) added to a fixed start epoch, and a saved state's clock goes on from where it stopped. Timestamps are unix
 // seconds, grow_time and left_time are seconds. Replies are {"code":0,"data":...,"msg":""} or a
 // non-zero code with a message.
-// Setting: STUB_WHEEL_SEED (int) seeds the lucky wheel's Random (unseeded when absent).
+// Settings: STUB_WHEEL_SEED (int) seeds the lucky wheel's Random (unseeded when absent); STUB_NO_OFFER=1 no
+// app offer can be added for the special task (its tips say so).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
