@@ -383,6 +383,8 @@ public class GameCtrl : MonoBehaviour
     public void CloseTurntableCompleteUI()
     {
         turntableCompleteUI.gameObject.SetActive(false);
+        // The draw is over (claimed or not): the wheel reloads its counters and draws left.
+        EventBus.GetInstance().Emit(EventDef.REFRESH_TURNTABLE_DATA, null);
     }
 
     public void OpenTurntableRecordUI()

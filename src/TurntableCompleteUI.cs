@@ -63,6 +63,37 @@ public class TurntableCompleteUI : MonoBehaviour
 
     public void Init(JSONObject rewardInfo, JSONObject plateItem)
     {
+        _uiParamsJson = rewardInfo;
+
+        _uiParams = new UIParams();
+
+        // 奖励信息初始化
+        string rewardName = GetRewardName(rewardInfo["reward"]);
+        _uiParams.adRewardType = rewardInfo["ad"]["reward_type"].ToInt();
+        _uiParams.receiveType = GetRewardType(rewardName);
+        _uiParams.receiveNum = rewardInfo["reward"][rewardName].ToInt();
+        _uiParams.adRate = rewardInfo["rate"].ToInt();
+        _uiParams.pos = rewardInfo["pos"].str;
+        _uiParams.uiType = "turntableComplete";
+
+        imgReceiveIcon.sprite = GetSpriteRewardIcon(_uiParams.receiveType);
+        imgReceiveIcon.SetNativeSize();
+        textReceiveNum.text = "x " + _uiParams.receiveNum;
+
+        // 按钮逻辑 (the ad, if any, was watched before the spin, so SetBtnsAdReceive is not used here)
+        switch (_uiParams.adRewardType)
+        {
+            // 直接领取
+            case 0:
+                SetBtnsDirectReceive();
+                break;
+            // 看广告获取倍数
+            case 1:
+                SetBtnsRateReceive();
+                break;
+            default:
+                throw new Exception("ad reward_type error.");
+        }
     }
 
     private void SetBtnsAdReceive()
@@ -191,7 +222,7 @@ public class TurntableCompleteUI : MonoBehaviour
     // 关闭
     private void OnClickedClose()
     {
-        GameCtrl.GetInstance().CloseReceiveUI();
+        GameCtrl.GetInstance().CloseTurntableCompleteUI();
     }
     // 翻倍领取按钮回调
     private void OnClickedAdMultiReceive()
@@ -245,7 +276,7 @@ public class TurntableCompleteUI : MonoBehaviour
             GameCtrl.GetInstance().OpenReceiveCompleteUI(_uiParamsJson);
             EventBus.GetInstance().Emit(EventDef.REFRESH_ALL_UI);
             // Closes the popup only on success. On failure it stays open so the player can retry.
-            GameCtrl.GetInstance().CloseReceiveUI();
+            GameCtrl.GetInstance().CloseTurntableCompleteUI();
         }, (errorCode, err) =>
         {
             Debug.Log("DoReceive 领取失败：" + err);
