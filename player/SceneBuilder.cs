@@ -242,6 +242,7 @@ namespace Player
                 if (t == typeof(Sprite)) asset = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
                 else if (t == typeof(Texture2D)) asset = new Texture2D(100, 100);
                 else if (t == typeof(TextAsset)) asset = new TextAsset("");
+                else if (t == typeof(AudioClip)) asset = new AudioClip(name, 1f);   // a clip lasts a second
                 else asset = Activator.CreateInstance(t, true) as Object;
                 if (asset != null) asset.name = name;
                 return asset;

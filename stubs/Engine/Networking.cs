@@ -63,7 +63,10 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            Task.Run(Run);
+            // A file:// read is done here and now (the waiting coroutine goes on at the next frame), so it
+            // does not hang on the wall clock as a network request does.
+            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) Run().Wait();
+            else Task.Run(Run);
             return new UnityWebRequestAsyncOperation(this);
         }
 
