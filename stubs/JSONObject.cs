@@ -31,8 +31,6 @@ public class JSONObject : IEnumerable
         catch (JsonException) { return JValue.CreateNull(); }
     }
 
-    public JToken Token => token;
-
     // Turns this value into an object (in place inside its parent) when fields are added to a non-object.
     JObject Obj()
     {
@@ -49,20 +47,11 @@ public class JSONObject : IEnumerable
     public void AddField(string key, int v) => Set(key, new JValue(v));
     public void AddField(string key, long v) => Set(key, new JValue(v));
     public void AddField(string key, float v) => Set(key, new JValue(v));
-    public void AddField(string key, double v) => Set(key, new JValue(v));
-    public void AddField(string key, decimal v) => Set(key, new JValue(v));
     public void AddField(string key, bool v) => Set(key, new JValue(v));
     public void AddField(string key, JSONObject v) => Set(key, v == null ? JValue.CreateNull() : v.token);
 
     // Collection initializer form: new JSONObject { {"pos", x} }.
     public void Add(string key, string v) => AddField(key, v);
-    public void Add(string key, int v) => AddField(key, v);
-    public void Add(string key, long v) => AddField(key, v);
-    public void Add(string key, float v) => AddField(key, v);
-    public void Add(string key, double v) => AddField(key, v);
-    public void Add(string key, decimal v) => AddField(key, v);
-    public void Add(string key, bool v) => AddField(key, v);
-    public void Add(string key, JSONObject v) => AddField(key, v);
 
     public IEnumerator GetEnumerator()
     {

@@ -8,7 +8,7 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
-    public class AndroidJavaClass : IDisposable
+    public class AndroidJavaClass
     {
         readonly Type type;
 
@@ -38,7 +38,5 @@ namespace UnityEngine
             if (r == null) return default;
             return r is T t ? t : (T)Convert.ChangeType(r, typeof(T));
         }
-
-        public void Dispose() { }
     }
 }

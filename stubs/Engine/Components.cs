@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool mute;
         bool playing;
         float startedAt;
 
@@ -14,8 +12,6 @@ namespace UnityEngine
         public bool isPlaying => playing && (loop || clip == null || Time.time - startedAt < clip.length);
 
         public void Play() { playing = clip != null; startedAt = Time.time; }
-        public void Stop() { playing = false; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
     }
 
     public class CanvasGroup : Behaviour

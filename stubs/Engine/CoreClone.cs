@@ -17,9 +17,9 @@ namespace UnityEngine
         static readonly Assembly engine = typeof(Object).Assembly;
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        /// <summary>Clones; unless deferActivate, the clone then takes the original's active flag
+        /// <summary>Clones; the clone then takes the original's active flag
         /// (running Awake/OnEnable when active).</summary>
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, bool deferActivate = false)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = (original as GameObject) ?? (original as Component)?.gameObject;
@@ -32,13 +32,13 @@ namespace UnityEngine
             root.name = src.name + "(Clone)";
 
             if (parent != null) root.rt.SetParent(parent, false);
-            if (parent == null ? src.rt._parent != null : worldPositionStays)
+            if (parent == null && src.rt._parent != null)
             {
                 root.rt.position = src.rt.position;
                 root.rt.rotation = src.rt.rotation;
             }
             Object clone = map[original];
-            if (!deferActivate) Activate(original, clone);
+            Activate(original, clone);
             return clone;
         }
 
@@ -52,7 +52,7 @@ namespace UnityEngine
         /// <summary>Makes the clone tree; the root stays inactive until everything is copied.</summary>
         static GameObject Build(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var g = new GameObject(src.name) { layer = src.layer, tag = src.tag };
+            var g = new GameObject(src.name) { layer = src.layer };
             if (parent == null) g._activeSelf = false;
             else
             {

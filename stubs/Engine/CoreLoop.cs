@@ -10,68 +10,35 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    /// <summary>Yielded from a coroutine, it is polled each frame until keepWaiting is false.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
     /// <summary>An operation that finishes later; a coroutine yielding it waits until isDone.
-    /// Derived classes either override isDone or call Complete() when finished (which raises completed).</summary>
-    public class AsyncOperation : YieldInstruction
+    /// Derived classes override isDone.</summary>
+    public class AsyncOperation
     {
-        bool done;
-        public virtual bool isDone => done;
-        public virtual float progress => isDone ? 1f : 0f;
-        public event Action<AsyncOperation> completed;
-        protected void Complete()
-        {
-            if (done) return;
-            done = true;
-            completed?.Invoke(this);
-        }
+        public virtual bool isDone => false;
     }
 
     /// <summary>A running coroutine: a stack of nested enumerators and what it waits for.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal bool done, endOfFrame;
+        internal bool done;
         internal int afterFrame;
-        internal float until;
         internal AsyncOperation op;
         internal Coroutine inner;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
 
         internal bool Ready(bool endPhase) =>
-            endOfFrame ? endPhase : !endPhase && Time.frameCount > afterFrame && Time.time >= until
+            !endPhase && Time.frameCount > afterFrame
                 && (op == null || op.isDone) && (inner == null || inner.done);
     }
 
@@ -87,25 +54,6 @@ namespace UnityEngine
         /// <summary>Raised once per frame after Updates, Invokes and coroutines (tween libraries hook here).</summary>
         public static event Action AfterUpdate;
 
-        /// <summary>Raised for every exception thrown by game code run by the engine (also printed to stderr).</summary>
-        public static event Action<Exception> ExceptionLogged;
-
-        /// <summary>All live root objects, in creation order.</summary>
-        public static IReadOnlyList<GameObject> Roots => GameObject.roots;
-
-        static GameObject prefabs;
-
-        /// <summary>An inactive root to keep prefab templates under: they are never awoken, updated or found,
-        /// while Instantiate still gives clones the template's own active flag.</summary>
-        public static Transform PrefabRoot
-        {
-            get
-            {
-                if (prefabs == null) { prefabs = new GameObject("[Prefabs]"); prefabs.SetActive(false); }
-                return prefabs.transform;
-            }
-        }
-
         /// <summary>Like a native-to-engine message: delivered on the next Step as
         /// GameObject.Find(objectName).SendMessage(method, arg).</summary>
         public static void QueueMessage(string objectName, string method, object arg)
@@ -117,8 +65,6 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -141,29 +87,6 @@ namespace UnityEngine
             RunDestroys();
         }
 
-        /// <summary>Steps frames of at most `frame` seconds until `seconds` of time have passed.</summary>
-        public static void Run(float seconds, float frame = 0.1f)
-        {
-            while (seconds > 1e-6f)
-            {
-                float d = Math.Min(frame, seconds);
-                Step(d);
-                seconds -= d;
-            }
-        }
-
-        /// <summary>Destroys every object and forgets all timers, messages and coroutines; time restarts at 0.</summary>
-        public static void Reset()
-        {
-            foreach (GameObject g in GameObject.roots.ToArray()) Lifecycle.DestroyNow(g);
-            lock (messages) messages.Clear();
-            destroys.Clear();
-            Lifecycle.Clear();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0;
-            Time.timeScale = 1;
-            Time.frameCount = 0;
-        }
-
         internal static void ScheduleDestroy(Object obj, float t)
         {
             if (Object.Alive(obj)) destroys.Add(new PendingDestroy { obj = obj, due = Time.time + Math.Max(0, t) });
@@ -184,7 +107,6 @@ namespace UnityEngine
         {
             if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
             Console.Error.WriteLine(e);
-            ExceptionLogged?.Invoke(e);
         }
     }
 
@@ -194,7 +116,6 @@ namespace UnityEngine
         internal sealed class InvokeEntry
         {
             public MonoBehaviour owner;
-            public string name;
             public MethodInfo method;
             public float due, repeat;
             public bool dead;
@@ -205,11 +126,6 @@ namespace UnityEngine
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
-
-        internal static void Clear()
-        {
-            behaviours.Clear(); pendingStart.Clear(); invokes.Clear(); coroutines.Clear();
-        }
 
         /// <summary>The most derived instance method of that name, any visibility, with no parameters
         /// (or one, when allowed), declared below MonoBehaviour.</summary>
@@ -314,14 +230,14 @@ namespace UnityEngine
                 Console.Error.WriteLine("Trying to Invoke method: " + m.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            invokes.Add(new InvokeEntry { owner = m, name = name, method = mi, due = Time.time + time, repeat = repeat });
+            invokes.Add(new InvokeEntry { owner = m, method = mi, due = Time.time + time, repeat = repeat });
         }
 
-        internal static void CancelInvoke(MonoBehaviour m, string name)
+        internal static void CancelInvoke(MonoBehaviour m)
         {
             invokes.RemoveAll(e =>
             {
-                if (!ReferenceEquals(e.owner, m) || (name != null && e.name != name)) return false;
+                if (!ReferenceEquals(e.owner, m)) return false;
                 e.dead = true;
                 return true;
             });
@@ -359,7 +275,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        /// <summary>Runs the coroutine to its next wait: null = next frame, WaitForSeconds, WaitForEndOfFrame,
+        /// <summary>Runs the coroutine to its next wait: null = next frame,
         /// another Coroutine, an AsyncOperation, or a nested IEnumerator (run in place).</summary>
         internal static void Advance(Coroutine co)
         {
@@ -372,13 +288,10 @@ namespace UnityEngine
                 catch (Exception e) { EngineLoop.Log(e); co.done = true; return; }
                 if (!moved) { co.stack.Pop(); continue; }
                 object cur = top.Current;
-                co.endOfFrame = false; co.op = null; co.inner = null;
+                co.op = null; co.inner = null;
                 co.afterFrame = Time.frameCount;
-                co.until = 0;
                 switch (cur)
                 {
-                    case WaitForSeconds w: co.until = Time.time + w.seconds; return;
-                    case WaitForEndOfFrame _: co.endOfFrame = true; return;
                     case Coroutine c: if (c.done) continue; co.inner = c; co.afterFrame = -1; return;
                     case AsyncOperation op: co.op = op; return;
                     case IEnumerator nested: co.stack.Push(nested); continue;

@@ -20,7 +20,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
@@ -34,25 +33,9 @@ namespace UnityEngine
             return la && lb ? ReferenceEquals(a, b) : la == lb;
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => Alive(o);
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            (T)Cloner.Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Cloner.Clone(original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Instantiate(original, position, rotation, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, parent, false, true);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            Cloner.Activate(original, clone);
-            return clone;
-        }
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
+            (T)Cloner.Clone(original, parent);
 
         /// <summary>Destroys at the end of the current frame, or after t seconds of game time.</summary>
         public static void Destroy(Object obj) => EngineLoop.ScheduleDestroy(obj, 0f);
@@ -71,19 +54,13 @@ namespace UnityEngine
         internal bool dying;
 
         public int layer;
-        public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
             rt = new RectTransform { go = this };
             components.Add(rt);
             roots.Add(this);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         public Transform transform => rt;
@@ -101,8 +78,6 @@ namespace UnityEngine
 
         /// <summary>Brings Awake/OnEnable/OnDisable of this subtree in line with its activity.</summary>
         internal void HierarchyChanged() => Lifecycle.Refresh(this);
-
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -167,19 +142,7 @@ namespace UnityEngine
             foreach (Transform child in g.rt.children) Collect(child.gameObject, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = rt; t != null; t = t._parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
-
         /// <summary>Calls the method of that name on every MonoBehaviour here (a params array gets the arg).</summary>
-        public void SendMessage(string methodName) => SendMessage(methodName, null);
         public void SendMessage(string methodName, object value)
         {
             if (!activeInHierarchy) return;
@@ -248,18 +211,11 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.rt;
         public override string name { get => go?.name; set { if (go != null) go.name = value; } }
-        public string tag { get => go?.tag; set { if (go != null) go.tag = value; } }
-        public bool CompareTag(string t) => go != null && go.tag == t;
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     /// <summary>A component that can be switched on and off.</summary>
@@ -291,11 +247,7 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Lifecycle.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Lifecycle.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Lifecycle.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Lifecycle.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Lifecycle.invokes.Exists(e => ReferenceEquals(e.owner, this));
-        public bool IsInvoking(string methodName) =>
-            Lifecycle.invokes.Exists(e => ReferenceEquals(e.owner, this) && e.name == methodName);
+        public void CancelInvoke() => Lifecycle.CancelInvoke(this);
 
         /// <summary>Runs the routine at once up to its first yield; it is resumed by the frame loop.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -310,18 +262,6 @@ namespace UnityEngine
             Lifecycle.coroutines.Add(co);
             Lifecycle.Advance(co);
             return co;
-        }
-
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Lifecycle.coroutines)
-                if (ReferenceEquals(c.owner, this) && c.root == routine) c.done = true;
-        }
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Lifecycle.coroutines)
-                if (ReferenceEquals(c.owner, this)) c.done = true;
         }
     }
 }

@@ -51,21 +51,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-
-        /// <summary>Turns the object about a world-space axis through a world point.</summary>
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void SetParent(Transform p) => SetParent(p, true);
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent) return;
@@ -110,24 +95,6 @@ namespace UnityEngine
             return GameObject.roots.IndexOf(gameObject);
         }
 
-        public void SetSiblingIndex(int index)
-        {
-            List<Transform> list = _parent?.children;
-            if (list == null) return;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform a = this; a != null; a = a._parent)
-                if (a == p) return true;
-            return false;
-        }
-
         internal virtual void CopyFrom(Transform src)
         {
             localPosition = src.localPosition;
@@ -136,20 +103,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A Transform with a 2D size; anchoredPosition is the local x/y position.</summary>
+    /// <summary>A Transform with a 2D size.</summary>
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
-
-        /// <summary>The local rectangle around the pivot, sized by sizeDelta.</summary>
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
         internal override void CopyFrom(Transform src)
         {

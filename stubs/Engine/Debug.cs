@@ -9,8 +9,6 @@ namespace UnityEngine
             lock (gate) { System.Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString())); System.Console.Out.Flush(); }
         }
         public static void Log(object message) => Write("", message);
-        public static void LogWarning(object message) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
     }
 }

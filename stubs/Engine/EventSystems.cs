@@ -14,13 +14,11 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public InputButton button { get; set; }
@@ -30,7 +28,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public override string ToString() => gameObject == null ? "(none)" : gameObject.name;
     }
 
     /// <summary>Base of the UI components; keeps a list of live ones so the event system can raycast them.</summary>
@@ -72,14 +69,6 @@ namespace UnityEngine.EventSystems
                 catch (Exception e) { Debug.LogError(e); }
             }
             return hs.Count > 0;
-        }
-
-        /// <summary>Runs Execute on root and then up its parents until one handles it; returns that object.</summary>
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (Transform t = root == null ? null : root.transform; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
         }
 
         public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler

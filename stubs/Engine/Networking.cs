@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
         public override bool isDone => webRequest.isDone;
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         static readonly HttpClient http = new HttpClient();
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -102,7 +102,5 @@ namespace UnityEngine.Networking
             }
             finally { done = true; }
         }
-
-        public void Dispose() { }
     }
 }

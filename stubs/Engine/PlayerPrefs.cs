@@ -27,16 +27,11 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, new JValue(value));
         public static void SetFloat(string key, float value) => Set(key, new JValue(value));
-        public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));
 
         // A key stored with another type reads as the default, as in Unity.
         public static int GetInt(string key, int defaultValue = 0) { var t = Get(key); return t != null && t.Type == JTokenType.Integer ? t.Value<int>() : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { var t = Get(key); return t != null && t.Type == JTokenType.Float ? t.Value<float>() : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { var t = Get(key); return t != null && t.Type == JTokenType.String ? t.Value<string>() : defaultValue; }
 
-        public static bool HasKey(string key) => Get(key) != null;
-        public static void DeleteKey(string key) { lock (gate) { if (Store().Remove(key)) Save(); } }
-        public static void DeleteAll() { lock (gate) { Store().RemoveAll(); Save(); } }
         public static void Save() { lock (gate) { Store(); File.WriteAllText(file, store.ToString()); } }
     }
 }

@@ -16,12 +16,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         /// <summary>Sets sizeDelta to the sprite's pixel size (nothing when there is no sprite or it is empty).</summary>
@@ -32,7 +27,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
         public int fontSize = 14;
@@ -105,9 +100,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] float m_MinValue = 0f, m_MaxValue = 1f, m_Value;
         public bool wholeNumbers;
-        public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
-        /// <summary>Kept within [minValue, maxValue] (rounded when wholeNumbers).</summary>
+        /// <summary>Kept within [m_MinValue, m_MaxValue] (rounded when wholeNumbers).</summary>
         public float value
         {
             get => m_Value;
@@ -117,23 +110,14 @@ namespace UnityEngine.UI
                 m_Value = wholeNumbers ? (float)Math.Round(v) : v;
             }
         }
-        public float normalizedValue => m_MaxValue == m_MinValue ? 0 : (m_Value - m_MinValue) / (m_MaxValue - m_MinValue);
     }
 
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content;
-        public bool horizontal = true, vertical = true;
-        float vPos = 1f, hPos;
-        public float verticalNormalizedPosition { get => vPos; set => vPos = Math.Clamp(value, 0f, 1f); }
-        public float horizontalNormalizedPosition { get => hPos; set => hPos = Math.Clamp(value, 0f, 1f); }
-    }
+    public class ScrollRect : UIBehaviour { }
 
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit = FitMode.Unconstrained;
-        public FitMode verticalFit = FitMode.Unconstrained;
         public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
     }
