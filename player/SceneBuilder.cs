@@ -53,6 +53,7 @@ namespace Player
             public readonly List<Type> Components = new List<Type>();
             public readonly List<string> Children = new List<string>();
             public readonly List<(Type type, int n)> Each = new List<(Type, int)>();
+            public readonly List<(string field, string from)> Sets = new List<(string, string)>();
         }
 
         sealed class Filler
@@ -156,6 +157,7 @@ namespace Player
                     else if (w[0] == '@') r.Link = w.Substring(1);
                     else if (w[0] == '^') r.Parent = w.Substring(1);
                     else if (w[0] == '/') r.Children.Add(w.Substring(1));
+                    else if (w.Contains('=')) r.Sets.Add((w.Split('=')[0], w.Split('=')[1]));
                     else if (w.Contains('*')) r.Each.Add((TypeNamed(w.Split('*')[0]), int.Parse(w.Split('*')[1])));
                     else r.Components.Add(TypeNamed(w));
                 }
@@ -198,7 +200,10 @@ namespace Player
                     return;
                 }
                 bool prefab = rule.Prefab || f.Name.EndsWith("Prf") || f.Name.StartsWith("prefab");
-                f.SetValue(c, Make(ft, f.Name, prefab ? prefabs.transform : ParentFor(c, f, rule, all, depth), rule, depth));
+                Object made = Make(ft, f.Name, prefab ? prefabs.transform : ParentFor(c, f, rule, all, depth), rule, depth);
+                f.SetValue(c, made);
+                foreach (var (field, from) in rule.Sets)
+                    made.GetType().GetField(field).SetValue(made, c.GetType().GetField(from).GetValue(c));
             }
 
             static IEnumerable<Transform> Children(Transform t)

@@ -68,12 +68,13 @@ namespace Player
         /// (fields named *Prf / prefab* are templates anyway); "self" the owner's own object; "@path" an object
         /// of the scene ("@." the root, "@*" the root's child of the field's name, any case); "^field" created
         /// under that other field's object; "/name" a blank child; "Type" an added component; "Type*N" N
-        /// children each with that component.
+        /// children each with that component; "field=other" sets the made object's field to the owner's field other.
         /// </summary>
         public static readonly Dictionary<string, string> Fields = new Dictionary<string, string>
         {
             ["GameMain.*"] = "^gameMenu",
             ["GameMain.mainCanvas"] = "@.",
+            ["GameMain.grassLauncher"] = "^mainCanvas",
             ["GameMain.gameMenu"] = "@GameMenu",
             ["GameMain.numInfo"] = "@GameMenu/numInfo",
             ["GameMain.hand"] = "@hand",
@@ -102,6 +103,8 @@ namespace Player
             ["EffectsManager.subWaterTextPrf"] = "Text CanvasGroup",
             ["EffectsManager.mainUIAppleIcon"] = "@GameMenu/numInfo/diamondImage",
             ["EffectsManager.mainUICoinIcon"] = "@GameMenu/numInfo/coinImage",
+
+            ["AudioCtrl.onClickAS"] = "clip=click",
 
             ["HelpUI.hand"] = "@hand",
             ["HelpUI.helpInfoGroup"] = "-",

@@ -86,7 +86,7 @@ public class GameMain : MonoBehaviour
         waterHole.GetComponent<Button>().onClick.AddListener(waterHole.OpenTips);
 
         AudioCtrl.GetInstance().PlayBGMAudio();
-        // 主页在加载前打开：第一次打开会先关再开主页，放在加载后会停掉杂草的倒计时
+        // 主页在加载前打开：第一次打开会先关再开主页
         GameCtrl.GetInstance().OpenHomeUI();
         GameCtrl.GetInstance().OpenLoadingUI();
         LoadTree(OnFirstLoad);
@@ -130,10 +130,15 @@ public class GameMain : MonoBehaviour
     }
 
     /// <summary>
-    /// jo is not read: the tree is always loaded again from the server.
+    /// jo is not read: the tree is loaded again from the server, except while the tutorial runs, which
+    /// sets the screen itself.
     /// </summary>
     public void RefreshAllUI(JSONObject jo)
     {
+        if (HelpUI.StepNum < HelpUI.HelpState.HelpOver)
+        {
+            return;
+        }
         LoadTree(null);
     }
 

@@ -413,7 +413,7 @@ public class HelpUI : MonoBehaviour
                 break;
         }
 
-        // This runs on every step, including before the asynchronous callbacks above complete.
+        // This runs on every step; GameMain reloads the tree only once the tutorial is over.
         GameMain.GetInstance().RefreshAllUI(null);
 
     }

@@ -141,8 +141,7 @@ public class TurntableUI : MonoBehaviour
 			exchangeItem.progressBar.value = totalFragment == 0 ? 0 : (float)myFragment / totalFragment;
 			exchangeItem.progressValue.text = myFragment + "/" + totalFragment;
 			exchangeItem.imgIcon.sprite = GetExchangeItemIcon(exchangeItemData);
-			// A listener is added on every data load. OnDisable clears them, but loads during one
-			// visit add more listeners.
+			exchangeItem.btnExchange.onClick.RemoveAllListeners();
 			exchangeItem.btnExchange.onClick.AddListener(delegate
 			{
 				OnClickExchangeBtn((int)exchangeItemData["id"].i);

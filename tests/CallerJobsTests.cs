@@ -240,7 +240,7 @@ public class CallerJobsTests
     }
 
     [Fact]
-    public void Button_click_interval_lets_one_click_through_per_second()
+    public void Button_click_interval_plays_the_click_and_lets_one_click_through_per_second()
     {
         var go = new GameObject("intervalBtn");
         go.transform.SetParent(SceneBuilder.Root.transform, false);
@@ -252,6 +252,9 @@ public class CallerJobsTests
             string log = Play(null, "wait 0.1\ntap MainCanvas/intervalBtn\ntap MainCanvas/intervalBtn");
             Assert.Equal(1, clicks);
             Assert.Contains("is click intervalBtn", log);
+            AudioSource click = AudioCtrl.GetInstance().onClickAS;
+            Assert.True(click.isPlaying);
+            Assert.Same(AudioCtrl.GetInstance().click, click.clip);
             Play(null, "wait 1\ntap MainCanvas/intervalBtn");
             Assert.Equal(2, clicks);
         }

@@ -54,9 +54,13 @@ public class LaunchJobsTests
     [Fact]
     public void Tutorial_runs_each_step_to_the_finish_then_drops_fill_and_the_pool_drains()
     {
-        string o = PlayerRun.Run(PlayerRun.NewPhone(), PlayerRun.TutorialScript + "show MainCanvas/HelpUI\nwait 62\nshow MainCanvas/GameMenu\n");
+        // Step 6 lists apple 4 (ripened by step 5, so it glows) before its tap; step 9 shows the gold counter.
+        string script = PlayerRun.TutorialScript.Replace("wait 2\ntap MainCanvas/GuideMask\nwait 3\ntap MainCanvas/GuideMask\nwait 5\n",
+            "wait 2\nlist MainCanvas/GameMenu/appleArray/appleArray4\ntap MainCanvas/GuideMask\nwait 3\ntap MainCanvas/GuideMask\nwait 5\nshow MainCanvas/GameMenu/numInfo\n");
+        string o = PlayerRun.Run(PlayerRun.NewPhone(), script + "show MainCanvas/HelpUI\nwait 62\nshow MainCanvas/GameMenu\n");
         PlayerRun.InOrder(o, "CheckHelp stap HelpStep1", "HelpStep2", "DropJumpToHole", "HelpStep3", "MoveToAccelerateSunBtn", "HelpStep4",
-            "HelpStep5", "HelpStep6", "HelpStep7", "HelpStep8", "HelpStep9", "HelpStep10", "requestNet game/tutorial/finish",
+            "HelpStep5", "HelpStep6", "appleArray4/bigAppleLight1EffectFrame", "HelpStep7", "HelpStep8", "HelpStep9",
+            "numInfo/coinNumText = 100\n", "HelpStep10", "requestNet game/tutorial/finish",
             "CheckHelp stap HelpOver", "waterHole/numText = 2.0g", Drop + "0/numText = ");
         Assert.DoesNotContain("helpInfoPanelArray", o.Substring(o.LastIndexOf("HelpOver", StringComparison.Ordinal)));
     }

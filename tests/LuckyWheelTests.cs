@@ -54,7 +54,8 @@ public class LuckyWheelTests
         string o = Wheel($"tap {Ui}btnLottery\nwait 5\nshow {Done}\nwait 3\ntap {Done}btnReceiveAd\nwait 1\n" +
             "show MainCanvas/ReceiveCompleteUI\nshow " + Ui + "\nwait 3\n" +
             $"tap {Ui}btnLottery\nwait 5\nshow {Done}\ntap {Done}btnReceiveAd\nwait 1\n" +
-            "show MainCanvas/ReceiveCompleteUI\nshow " + Ui + "\nlist MainCanvas\n", "STUB_WHEEL_SEED=9");
+            "show MainCanvas/ReceiveCompleteUI\nshow " + Ui + "\nlist MainCanvas\n" +
+            $"tap {Ui}objExchangePad/ExchangeItem0/btnExchange\nshow\n", "STUB_WHEEL_SEED=9");
         int first = o.IndexOf("[shell] requestNet game/wheel/lottery");
         int second = o.IndexOf("[shell] requestNet game/wheel/lottery", first + 1);
         Assert.DoesNotContain("[shell] showReward", o.Substring(0, first));
@@ -72,6 +73,8 @@ public class LuckyWheelTests
         Assert.Contains(Ui + "textLotteryTimes = 2/10", o);
         Assert.Contains(Ui + "textLuckyValue = 2", o);
         Assert.DoesNotContain("MainCanvas/TurntableCompleteUI ", o.Substring(o.LastIndexOf("MainCanvas/GameMain")));
+        // After two draws one tap on exchange shows one toast.
+        Assert.Single(Regex.Matches(o, "textContent = 碎片未集满，尚不能兑换！"));
     }
 
     [Fact]

@@ -102,7 +102,10 @@ public class OrchardJobsTests
             "objGrass1/textStatus = 01:59:5", "objGrass2/textStatus = 待清除", "requestNet game/grass/clear");
         Assert.DoesNotContain("MainCanvas/GameMenu/", o.Substring(o.LastIndexOf("requestNet game/grass/clear")));
 
-        o = PlayerRun.Run(dir, $"list {Menu}grassArray\ntap {Menu}cutGrassBtn\nwait 45\nlist {Menu}grassArray\nlist {Menu}cutGrassBtn\n");
+        // A visit to the task tab and back leaves the countdowns running: shortly before its time the weed is still away.
+        o = PlayerRun.Run(dir, $"list {Menu}grassArray\ntap {Menu}cutGrassBtn\ntap MainCanvas/lowBar/taskButton\n" +
+            $"tap MainCanvas/lowBar/homeButton\nwait 30\nlist {Menu}grassArray\nwait 15\nlist {Menu}grassArray\nlist {Menu}cutGrassBtn\n");
+        Assert.Single(Regex.Matches(o, "grassArray/grassArray2\n"));
         PlayerRun.InOrder(o, "PlayShowGrassEffect grass_3", "grassArray/grassArray2\n", "cutGrassBtn/redDot");
     }
 
