@@ -125,12 +125,12 @@ public class AccelerateSunUI : MonoBehaviour
     }
 
     /// <summary>
-    /// The ad icon stays hidden while used_times is at or below the free count, so the free-count
-    /// use itself is still free; only later uses need a video.
+    /// The ad icon stays hidden while used_times is below the free count; once the free uses are
+    /// spent, each later use needs a video.
     /// </summary>
     private void InitButton(Button btn, float used_times, float day_free_times)
     {
-        if (used_times <= day_free_times)
+        if (used_times < day_free_times)
         {
             btn.transform.Find("playImage").gameObject.SetActive(false);
         }
@@ -318,8 +318,14 @@ public class AccelerateSunUI : MonoBehaviour
                 	GameMain.GetInstance().RefreshAllUI(jo);
                 });          	
            }
+           else if(jo.HasField("msg") && !Constant.IsNullStr(jo["msg"].str))
+           {
+                GameCtrl.GetInstance().OpenToastUI(jo["msg"].str,"提示");
+           }
         }, (string error) => {
             Debug.LogError("error : game/fruit/accelerate/info");
+            GameCtrl.GetInstance().OpenToastUI(error, "提示");
+            GameMain.GetInstance().RefreshAllUI(null);
         });
     }
 

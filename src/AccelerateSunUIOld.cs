@@ -97,11 +97,11 @@ public class AccelerateSunUIOld : MonoBehaviour
     }
 
     /// <summary>
-    /// The ad icon stays hidden until used_times passes the free count.
+    /// The ad icon stays hidden until used_times reaches the free count.
     /// </summary>
     private void InitButton(Button btn, float used_times, float day_free_times)
     {
-        if (used_times <= day_free_times)
+        if (used_times < day_free_times)
         {
             btn.transform.Find("playImage").gameObject.SetActive(false);
         }
@@ -229,6 +229,7 @@ public class AccelerateSunUIOld : MonoBehaviour
            }
         }, (string error) => {
             Debug.LogError("error : game/fruit/accelerate/info");
+            GameCtrl.GetInstance().OpenToastUI(error, "提示");
         });
     }
 

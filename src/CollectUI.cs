@@ -341,11 +341,13 @@ public class CollectUI: MonoBehaviour
         data.AddField("is_ad", isRateReceive);
 
         Debug.Log("-----------DoReceive data " + data);
+        // The handler is kept here, since OnDisable clears _uiParams if the dialog closes first.
+        var closeHandler = _uiParams._closeHandler;
         RequestUtils.Request(GetURLCollect(_uiParams.collectType), data, res =>
         {
             Debug.Log("DoReceive 领取成功 res " + res);
 
-            _uiParams._closeHandler(DoReceiveType.success, res);
+            closeHandler(DoReceiveType.success, res);
             GameCtrl.GetInstance().CloseCollectUI();
         }, (errorCode, err) =>
         {

@@ -258,15 +258,16 @@ public static class Constant
         TimeSpan ti = new TimeSpan(0, 0, (int)seconds);
         string stime = "";
 
-        if (ti.Hours > 0)
+        int hours = (int)ti.TotalHours;
+        if (hours > 0)
         {
-            stime = ti.Hours.ToString("00") + ":" + ti.Minutes.ToString("00") + ":" + ti.Seconds.ToString("00");
+            stime = hours.ToString("00") + ":" + ti.Minutes.ToString("00") + ":" + ti.Seconds.ToString("00");
         }
-        if ((ti.Hours == 0) && ti.Minutes > 0)
+        if ((hours == 0) && ti.Minutes > 0)
         {
             stime = ti.Minutes.ToString("00") + ":" + ti.Seconds.ToString("00");
         }
-        if ((ti.Hours == 0) && (ti.Minutes == 0))
+        if ((hours == 0) && (ti.Minutes == 0))
         {
             stime = "00:" + ti.Seconds.ToString("00");
         }
@@ -524,7 +525,7 @@ public static class Constant
 
         double temp = Math.Floor(num * t) / t;
 
-        return string.Format("{0:F}", temp);
+        return temp.ToString("F" + digits);
     }
     #endregion
     #region 时间

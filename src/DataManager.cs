@@ -99,9 +99,8 @@ public class DataManager
         string[] lines = str.Split(new char[] {'\n'}); //把字符串以行为单位分开
         for (int i = 0; i < lines.Length; i++)
         {
-            // Drops the last character of every line, which assumes "\r\n" endings; an empty line
-            // would throw here, and on "\n"-only text each last cell loses a real character.
-            lines[i] = lines[i].Substring(0, lines[i].Length - 1);
+            // Drops the "\r" of a "\r\n" ending; "\n"-only lines and empty lines stay as they are.
+            lines[i] = lines[i].TrimEnd('\r');
             string[] contents = lines[i].Split(new char[] {'\t'});
             List<string> contentList = new List<string>();
             for (int j = 0; j < contents.Length; j++)

@@ -8,7 +8,6 @@ public class DialogEnterAnim : MonoBehaviour
     void OnEnable()
     {
         transform.GetComponent<RectTransform>().localScale = Vector3.zero;
-        // Z is set to 0, which leaves flat UI drawn normally.
-        LeanTween.scale(transform.gameObject, new Vector3(1, 1, 0), 0.4f).setEaseInOutElastic();
+        LeanTween.scale(transform.gameObject, new Vector3(1, 1, 1), 0.4f).setEaseInOutElastic();
     }
 }

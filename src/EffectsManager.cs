@@ -219,16 +219,12 @@ public class EffectsManager : MonoBehaviour
         tempSk.transform.position = Vector3.zero;
         tempSk.transform.localPosition = Vector3.zero;
         Spine.TrackEntry te = tempSk.state.SetAnimation(0, "stand", true);
-        // Without onComplete the looping animation is never destroyed and stays on screen.
-        if (onComplete != null)
+        LeanTween.delayedCall(te.Animation.Duration, () =>
         {
-            LeanTween.delayedCall(te.Animation.Duration, () =>
-            {
-                tempSk.transform.Find("bg").gameObject.SetActive(false);
-                Destroy(tempSk.gameObject);
-                onComplete.Invoke();
-            });
-        }
+            tempSk.transform.Find("bg").gameObject.SetActive(false);
+            Destroy(tempSk.gameObject);
+            onComplete?.Invoke();
+        });
     }
 
     /// <summary>
@@ -325,13 +321,11 @@ public class EffectsManager : MonoBehaviour
         LeanTween.scale(trfObj.gameObject, Vector3.one * 100f, 0.5f)
                  .setOnComplete(() =>
                  {
-                     // The position is removed from the busy list only when a callback was passed;
-                     // without one, later show and hide calls for this pos are ignored.
                      if (onComplete != null)
                      {
                          onComplete.Invoke();
-                         RemoveGrassAnimaPos(pos);
                      }
+                     RemoveGrassAnimaPos(pos);
                  });
     }
 
@@ -356,8 +350,8 @@ public class EffectsManager : MonoBehaviour
             if (onComplete != null)
             {
                 onComplete.Invoke();
-                RemoveGrassAnimaPos(pos);
             }
+            RemoveGrassAnimaPos(pos);
         });
     }
 

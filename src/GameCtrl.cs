@@ -687,8 +687,7 @@ public class GameCtrl : MonoBehaviour
     {
         JSONObject requestJo = new JSONObject();
         var tempSelf = this;
-        // The panel opens only after the server replies. On failure nothing is shown and no
-        // message appears.
+        // The panel opens only after the server replies. On failure a toast tells why.
         MySentManager.GetInstance().PostRequest("game/market/info", requestJo,
           delegate (JSONObject jo)
           {
@@ -704,6 +703,7 @@ public class GameCtrl : MonoBehaviour
           },
           delegate (string error)
           {
+              tempSelf.OpenToastUI(error);
           }
         );
 
@@ -864,13 +864,12 @@ public class GameCtrl : MonoBehaviour
         {
             // TryGetValue overwrites this new object, so it is never used.
             Handlers handlers = new Handlers();
-            // An unknown key is ignored. The entry is removed only after its callback returns, so
-            // a callback that re-adds the same key will have its new entry removed too.
+            // An unknown key is ignored. The entry is removed before its callback runs, so the
+            // callback may register the same key again.
             if (eventDictionary.TryGetValue(key, out handlers))
             {
-                handlers.Invoke(data);
-                // A callback that throws leaves the entry in place.
                 eventDictionary.Remove(key);
+                handlers.Invoke(data);
             }
         }
 

@@ -22,6 +22,13 @@ public class GrassLauncher : MonoBehaviour
             if (!_animPlaying)
             {
                 _seconds = seconds;
+                // Any earlier timer is cancelled first, so a position never has two ticking
+                // countdowns, and a grass shown by the refresh has none.
+                if (_uniqueId != -1)
+                {
+                    LeanTween.cancel(_uniqueId);
+                    _uniqueId = -1;
+                }
                 if (_seconds <= 0)
                 {
                     EffectsManager.GetInstance().PlayShowGrass((pos));
@@ -29,12 +36,6 @@ public class GrassLauncher : MonoBehaviour
                 else
                 {
                     EffectsManager.GetInstance().PlayHideGrass(pos);
-                    if (_uniqueId != -1)
-                    {
-                        LeanTween.cancel(_uniqueId);
-                    }
-                    // Any earlier timer is cancelled first, so a position never has two ticking
-                    // countdowns.
                     _uniqueId = LeanTween.delayedCall(1, Countdown).setRepeat(-1).uniqueId;
                 }
             }

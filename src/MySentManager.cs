@@ -470,6 +470,7 @@ public class MySentManager : MonoBehaviour {
                 Debug.Log("LoadImage fail，URL: " + url + ", error: " + unityWeb.error);
             }
         }
+        unityWeb.Dispose();
     }
 
     // 回调

@@ -96,7 +96,7 @@ public class RedEnvelopeUI : MonoBehaviour
         Debug.Log("--------------------- SetRedEnvelope  jo " + jo);
         // The amount is parsed as a float and shown with two decimals; for example, "3.5" is shown
         // as "3.50(元)".
-        hadCoinNumText.text = float.Parse(jo["my"]["amount"].ToString()).ToString("F2") + "(元)";
+        hadCoinNumText.text = float.Parse(jo["my"]["amount"].ToString(), System.Globalization.CultureInfo.InvariantCulture).ToString("F2") + "(元)";
         rewardCoinNumText.text = "x" + jo["reward"]["diamond"].ToString();
     }
 
@@ -127,7 +127,7 @@ public class RedEnvelopeUI : MonoBehaviour
                 hand.transform.position = openREBtn.transform.position;
                 hand.transform.localPosition += new Vector3(temp.x, -temp.y);
                 playerImage.SetActive(false);
-                // The pulse repeats forever; CloseDisassembledUI cancels it and hides the hand.
+                // The pulse repeats until the packet is opened; CloseIntactUI cancels it and hides the hand.
                 LeanTween.scale(GameMain.GetInstance().hand, Vector3.one * 1.3f, 0.5f).setRepeat(-1).setOnComplete(() => {
 
                 });
@@ -159,6 +159,8 @@ public class RedEnvelopeUI : MonoBehaviour
     {
         Debug.Log("---------CloseIntactUI");
         intactUI.SetActive(false);
+        LeanTween.cancel(GameMain.GetInstance().hand);
+        GameMain.GetInstance().hand.SetActive(false);
     }
 
     /// <summary>

@@ -60,9 +60,8 @@ public class SunLauncher : MonoBehaviour
     {
         if(sunBubbleTips != null)
         {
-            // This cancels every tween on this object, the sun timers too, so closing the bubble
-            // also stops sunshine generation.
-            LeanTween.cancel(gameObject);
+            // Only the bubble's own tweens are cancelled; the sun timers keep running.
+            LeanTween.cancel(sunBubbleTips.gameObject);
             sunBubbleTips.CloseBubbleTips();
         }
     }
@@ -93,9 +92,9 @@ public class SunLauncher : MonoBehaviour
             StopContinuaCreateSunshine();
             return;
         }
-        // The comparison is strict, so a drop that would exactly fill the daily cap is skipped:
-        // with max 10, count 8, num 2, nothing falls.
-        if (_params.sunFallDayMax - _params.sunFallDayCount > num)
+        // A drop that would exactly fill the daily cap still falls: with max 10, count 8, num 2,
+        // it falls; with count 9, it does not.
+        if (_params.sunFallDayMax - _params.sunFallDayCount >= num)
         {
             _params.sunFallDayCount = _params.sunFallDayCount + num;
             var tempSunshine = Instantiate(sunshinePrf, transform);

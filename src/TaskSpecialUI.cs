@@ -62,11 +62,9 @@ public class TaskSpecialUI : MonoBehaviour
                 return;
             }
                 
-            // Here ToString() is used where TaskJumpController uses .str, so the action values
-            // passed to TaskJump may be formatted differently.
-            string actionType = this._taskInfo["config"]["action_type"].ToString();
-            string action = this._taskInfo["config"]["action"].ToString();
-            string pos = this._taskInfo["pos"].ToString();
+            string actionType = this._taskInfo["config"]["action_type"].str;
+            string action = this._taskInfo["config"]["action"].str;
+            string pos = this._taskInfo["pos"].str;
             MySentManager.GetInstance().TaskJump(actionType, action, pos);
         });
 
@@ -121,11 +119,11 @@ public class TaskSpecialUI : MonoBehaviour
             return;
         }
 
-        string taskType = json["task_type"].ToString();
-        string pos = json["pos"].ToString();
+        string taskType = json["task_type"].str;
+        string pos = json["pos"].str;
 
         // A success for any other task position leaves the popup open.
-        if (taskType == "special" && pos == this._taskInfo["pos"].ToString()) {
+        if (taskType == "special" && pos == this._taskInfo["pos"].str) {
             GameCtrl.GetInstance().CloseTaskSpecialUI();
         }
     }

@@ -124,6 +124,7 @@ public class TurntableUI : MonoBehaviour
 			{
 				JSONObject plateItemData = arraySpin[i];
 				var plateItem = _arrayPlateItem[i];
+				plateItem.gameObject.SetActive(true);
 				plateItem.imgName.sprite = GetPlateItemName(plateItemData);
 				plateItem.imgName.SetNativeSize();
 				plateItem.imgIcon.sprite = GetPlateItemIcon(plateItemData);
@@ -134,6 +135,7 @@ public class TurntableUI : MonoBehaviour
 			// Only the first physical goods entry is shown, on the first exchange slot.
 			JSONObject exchangeItemData = jo["physical_goods"][0];
 			var exchangeItem = _arrayExchange[0];
+			exchangeItem.gameObject.SetActive(true);
 			exchangeItem.textName.text = exchangeItemData["name"].str;
 			var myFragment = (int)exchangeItemData["my_fragment"].i;
 			var totalFragment = (int)exchangeItemData["total_fragment"].i;

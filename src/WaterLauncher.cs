@@ -51,7 +51,7 @@ public class WaterLauncher : MonoBehaviour
     {
         if(waterBubbleTips!= null)
         {
-            LeanTween.cancel(gameObject);
+            LeanTween.cancel(waterBubbleTips.gameObject);
             waterBubbleTips.CloseBubbleTips();
         }
     }
@@ -79,7 +79,7 @@ public class WaterLauncher : MonoBehaviour
         if (tempWD == null)
         {
             StopContinuaCreateWater();
-        } else if (_params.water_day_capacity - _params.water_day_count > _params.waterGainBase && tempWD != null)
+        } else if (_params.water_day_capacity - _params.water_day_count >= _params.waterGainBase && tempWD != null)
         {
             _params.water_day_count += _params.waterGainBase;
             GameMain.GetInstance().AddWaterDrop(_params.waterGainBase);

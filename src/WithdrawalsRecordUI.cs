@@ -8,6 +8,9 @@ public class WithdrawalsRecordUI : MonoBehaviour
     [SerializeField] public GameObject objRecordList;
     [SerializeField] public GameObject prefabRecordItem;
 
+    // Counts the closes, so a page chain started before a close stops when its reply arrives.
+    private int _closeTimes;
+
     private void OnEnable()
     {
         // 先设置显示，生成条目后如果为空再隐藏
@@ -27,6 +30,7 @@ public class WithdrawalsRecordUI : MonoBehaviour
 
         // Items are rebuilt on every open, so old ones must go or records would duplicate.
         ClearList();
+        _closeTimes++;
     }
 
     /** 加载提现记录 */
@@ -35,10 +39,15 @@ public class WithdrawalsRecordUI : MonoBehaviour
         Debug.Log($"LoadCashRecord, page: {page}");
         JSONObject @params = new JSONObject();
         @params.AddField("page", page);
+        int closeTimes = _closeTimes;
 
         RequestUtils.Request("pay/history", @params, (res) =>
         {
-            // The callback outlives the panel, so a reply after closing can still add items.
+            // The callback outlives the panel; a reply after a close adds nothing and ends the chain.
+            if (closeTimes != _closeTimes)
+            {
+                return;
+            }
             RenderCashRecordItems(res, page);
             // 最后一页没有数据了，停止加载
             if (res.Count > 0)
@@ -49,6 +58,7 @@ public class WithdrawalsRecordUI : MonoBehaviour
         }, (errCode, err) =>
         {
             Debug.Log("加载提现记录失败：" + err);
+            GameCtrl.GetInstance().OpenToastUI("加载提现记录失败：" + err);
         });
     }
 

@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The account jobs driven from the player: the withdraw tab, the red packet at launch, settings, approve mode.
@@ -34,6 +37,13 @@ public class AccountJobsTests
         Assert.Contains("LoadImage success, URL: file://", wx);
         Assert.DoesNotContain("textLoginTitle", wx);
         Assert.DoesNotContain("btnLoginWx", wx);
+
+        // Six pages of history, closed while they load and opened again: each record once.
+        PlayerRun.EditServer(dir, p => p["CashRecords"] = new JArray(Enumerable.Range(0, 60).Select(i =>
+            new JObject { ["time"] = 1714550000 + i, ["amount"] = 0.3, ["desc"] = "提现成功", ["status"] = 3 })));
+        string records = PlayerRun.Run(dir, MyTab + Records + "tap MainCanvas/WithdrawalsRecordUI/btnClose\nwait 1\n" + Records
+            + "wait 1\nshow MainCanvas/WithdrawalsRecordUI\n");
+        Assert.Equal(60, Regex.Matches(records, "textRecordStatus = 提现成功\n").Count);
     }
 
     [Fact]
@@ -54,10 +64,11 @@ public class AccountJobsTests
         Assert.Contains("LoadCashRecord, page: 2", first);   // the next page is asked for, and is empty
 
         string ad = PlayerRun.Run(dir, "wait 1\nlist " + Packet + "intactUI\n" + Open + "show " + Packet + "disassembledUI\nlist "
-            + Packet + "disassembledUI\ntap " + Packet + "disassembledUI/continueBtn\nshow " + Packet + "\n");
+            + Packet + "disassembledUI\ntap " + Packet + "disassembledUI/continueBtn\nshow " + Packet + "\n", "LC_ALL=de_DE.UTF-8");
         Assert.Contains(Packet + "intactUI/playerImage", ad);
         Assert.Contains(Packet + "intactUI/closeREBtn [button]", ad);
         Assert.Contains(Packet + "disassembledUI/rewardCoinNumText = x500", ad);
+        Assert.Contains(Packet + "disassembledUI/hadCoinNumText = 0,30(元)", ad);   // read alike with a decimal comma
         Assert.Contains(Packet + "disassembledUI/continueBtn [button]", ad);
         Assert.DoesNotContain("withdrawalsNowBtn", ad);
         Assert.Contains("not active: " + Packet, ad);

@@ -127,6 +127,60 @@ public class CallerJobsTests
     }
 
     [Fact]
+    public void Effects_called_without_a_callback_end_and_leave_the_grass_free()
+    {
+        var fx = EffectsManager.GetInstance();
+        string pos = GameMain.GetInstance().GetGameData().root.grasses[0].pos;
+        GameObject grass = GameMain.GetInstance().grassArray[0].gameObject;
+        fx.PlayCutGrassEffect(pos);   // as the weeding screen cuts
+        Wait(1.5f);
+        fx.PlayShowGrass(pos);
+        Assert.True(grass.activeSelf);
+        fx.PlayShowGrassEffect(pos);
+        Wait(1f);
+        fx.PlayHideGrass(pos);
+        Assert.False(grass.activeSelf);
+
+        fx.PlayFullSunshineEffect();
+        Wait(1.5f);
+        Assert.Null(GameMain.GetInstance().gameMenu.transform.Find(fx.fullSunshineEffect.name + "(Clone)"));
+    }
+
+    [Fact]
+    public void Reward_dialog_closed_before_the_claim_answers_still_hands_on_the_claim()
+    {
+        CollectUI.DoReceiveType? got = null;
+        Ctrl.OpenCollectUI(new CollectUI.UIParams
+        {
+            adRewardType = 2, collectType = CollectUI.CollectType.Drip, collectNum = 1, maxTimes = -1, adRate = 2,
+            pos = "water_collect_info", uiType = "Drip1", _closeHandler = (type, res) => got ??= type,
+        });
+        string log = Play(() =>
+        {
+            Ctrl.collectUI.GetComponent<CollectUI>().btnRewardFree.onClick.Invoke();
+            Ctrl.CloseCollectUI();
+        }, "wait 0.2");
+        Assert.Equal(CollectUI.DoReceiveType.success, got);
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
+    public void Wheel_fills_its_plate_and_exchange_slot_when_data_comes_after_an_empty_load()
+    {
+        Ctrl.OpenLuckyTurntableUI();
+        try
+        {
+            Wait(0.2f);
+            var ui = Ctrl.luckyTurntableUI.GetComponent<TurntableUI>();
+            EventBus.GetInstance().Emit(EventDef.LOAD_TURNTABLE_DATA_SUCCESS, null);
+            EventBus.GetInstance().Emit(EventDef.LOAD_TURNTABLE_DATA_SUCCESS, TurntableDataManager.GetInstance().GetTurntableData());
+            Assert.All(ui.objTurntablePlate.GetComponentsInChildren<PlateItem>(true), p => Assert.True(p.gameObject.activeSelf));
+            Assert.True(ui.objExchangePad.GetComponentInChildren<ExchangeItem>(true).gameObject.activeSelf);
+        }
+        finally { Ctrl.CloseLuckyTurntableUI(); }
+    }
+
+    [Fact]
     public void Shell_calls_reach_the_shell_and_bring_back_its_answers()
     {
         var m = MySentManager.GetInstance();
@@ -232,7 +286,7 @@ public class CallerJobsTests
         {
             Assert.Equal(Vector3.zero, Ctrl.settingUI.transform.localScale);
             Wait(0.5f);
-            Assert.Equal(new Vector3(1, 1, 0), Ctrl.settingUI.transform.localScale);
+            Assert.Equal(Vector3.one, Ctrl.settingUI.transform.localScale);
         }
         finally { Ctrl.CloseSettingUI(); }
         Wait(2f);

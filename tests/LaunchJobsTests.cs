@@ -76,18 +76,26 @@ public class LaunchJobsTests
             "CollectUI/objCollectInfo/textCollectNum = x 30mg", "objDripInfo/textNum = 1.88K", "[shell] showReward: video watched to the end",
             "objDripInfo/textNum = 1.94K");
 
-        string skipped = PlayerRun.Run(dir, $"tap {Drop}2\ntap MainCanvas/CollectUI/btnRewardAd\nshow MainCanvas/toastUIPrf(Clone)\n" +
-            "show MainCanvas/GameMenu/waterDrop\n", "STUB_AD_SKIP=1");
-        PlayerRun.InOrder(skipped, "showReward: video skipped", "toastUIPrf(Clone)/textContent = 视频未看完", Drop + "2/numText = 30mg");
+        // Full again, generation restarted by the wheel's refresh; after the skipped ad the drops fill on and the full bubble returns.
+        string skipped = PlayerRun.Run(dir, "wait 900\ntap MainCanvas/GameMenu/turntableBtn\ntap MainCanvas/LuckyTurntableUI/btnBack\n" +
+            $"tap {Drop}2\ntap MainCanvas/CollectUI/btnRewardAd\nshow MainCanvas/toastUIPrf(Clone)\nshow MainCanvas/GameMenu/waterDrop\n" +
+            "wait 11\nshow MainCanvas/GameMenu\n", "STUB_AD_SKIP=1");
+        PlayerRun.InOrder(skipped, "showReward: video skipped", "toastUIPrf(Clone)/textContent = 视频未看完", Drop + "2/numText = 30mg",
+            "bubbleTipsPrf(Clone)/infoText = 水滴已满\\n请及时领取");
     }
 
     [Fact]
     public void Falling_sun_is_intercepted_to_the_daily_limit_lands_on_heaps_and_full_heaps_are_collected()
     {
         string dir = PlayerRun.NewPhoneAfterTutorial();
+        // One short of the day's 300, the first fall (2) is skipped and the next (1) still falls and lands.
+        PlayerRun.EditServer(dir, p => p["SunFallDayCount"] = 299);
+        string last = PlayerRun.Run(dir, "wait 75\nshow MainCanvas/GameMenu/sunHeap\n");
+        Assert.Matches(@"sunHeap\d/numText = x1\n", last);
+        PlayerRun.EditServer(dir, p => p["SunFallDayCount"] = 0);
         // A run with no later request leaves the server clock where it started, so the next start falls at the same point of
         // the 30 s sun period.
-        Match m = Regex.Match(PlayerRun.Run(dir, "quit\n"), @"""ts"":(\d+),""water_incr_time"":\d+,""sun_incr_time"":(\d+)");
+        Match m = Regex.Match(last, @"""ts"":(\d+),""water_incr_time"":\d+,""sun_incr_time"":(\d+)");
         int firstSun = 30 - (int)(long.Parse(m.Groups[1].Value) - long.Parse(m.Groups[2].Value));
         string claim = $"tap {Sun}\nwait 3.5\ntap MainCanvas/CollectUI/btnRewardAd\nwait 26.1667\n";
         string o = PlayerRun.Run(dir, $"wait {firstSun + 2}\ntap {Sun}\nshow MainCanvas/CollectUI\nwait 3.5\ntap MainCanvas/CollectUI/btnRewardAd\n" +

@@ -40,7 +40,7 @@ public class OrchardJobsTests
     public void Accelerate_panel_shows_server_counts_ripens_adds_hours_plays_ads_past_the_free_uses_and_warns_when_short()
     {
         string dir = PlayerRun.NewPhoneAfterTutorial();
-        PlayerRun.EditServer(dir, p => p["AccelUsed"] = 3);
+        PlayerRun.EditServer(dir, p => p["AccelUsed"] = 2);
         const string Open = "tap MainCanvas/GameMenu/accelerateSunBtn\n", RipeNow = "tap MainCanvas/AccelerateSunUI/ripeNowBtn\n";
         string o = PlayerRun.Run(dir, Open + "show MainCanvas/AccelerateSunUI\nlist MainCanvas/AccelerateSunUI/ripeNowBtn\n" +
             "list MainCanvas/AccelerateSunUI/add4HBtn\n" + RipeNow + "show MainCanvas/toastUIPrf(Clone)\n" +
@@ -49,7 +49,7 @@ public class OrchardJobsTests
         // Sun 20 of 30 for ripen now; 4 h bring the apple at 1000 s to 15400 s, 2600 s before ripe; the sold apple
         // then needs 600 more water than the 419 left.
         PlayerRun.InOrder(o, "subSunNum1Text = -30", "subSunNum2Text = -10", "subWaterNum1Text = -1.7g", "subWaterNum2Text = -1.6g",
-            "btnInfo1Text = 今日：3/3次", "btnInfo2Text = 今日：2/5次", "ripeNowBtn/textImage", "add4HBtn/playImage",
+            "btnInfo1Text = 今日：3/3次", "btnInfo2Text = 今日：3/5次", "ripeNowBtn/textImage", "add4HBtn/playImage",
             "textContent = 阳光不足,不可进行阳光加速.", "[shell] showReward", "[shell] requestNet game/fruit/accelerate\n",
             "appleArray3/timeBar/timeText = 43:", "textContent = 水滴不足,不可进行阳光加速.");
         Assert.DoesNotContain("ripeNowBtn/playImage", o);

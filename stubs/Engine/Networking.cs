@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
         public override bool isDone => webRequest.isDone;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -60,6 +60,9 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        /// <summary>Lets go of the downloaded bytes; a texture already made from them stays.</summary>
+        public void Dispose() { downloadHandler?.Receive(null); }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
