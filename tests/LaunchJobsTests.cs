@@ -76,7 +76,7 @@ public class LaunchJobsTests
             "CollectUI/objCollectInfo/textCollectNum = x 30mg", "objDripInfo/textNum = 1.88K", "[shell] showReward: video watched to the end",
             "objDripInfo/textNum = 1.94K");
 
-        // Full again, generation restarted by the wheel's refresh; after the skipped ad the drops fill on and the full bubble returns.
+        // Full again, generation restarted by the wheel's refresh; after the skipped ad it goes on, so the water-full bubble returns.
         string skipped = PlayerRun.Run(dir, "wait 900\ntap MainCanvas/GameMenu/turntableBtn\ntap MainCanvas/LuckyTurntableUI/btnBack\n" +
             $"tap {Drop}2\ntap MainCanvas/CollectUI/btnRewardAd\nshow MainCanvas/toastUIPrf(Clone)\nshow MainCanvas/GameMenu/waterDrop\n" +
             "wait 11\nshow MainCanvas/GameMenu\n", "STUB_AD_SKIP=1");
