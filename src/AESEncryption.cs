@@ -89,8 +89,7 @@ public class AESEncryption : MonoBehaviour
         rijndaelCipher.IV = keyIV;
         ICryptoTransform transform = rijndaelCipher.CreateDecryptor();
         byte[] plainText = transform.TransformFinalBlock(encryptedData, 0, encryptedData.Length);
-        string resultStr = Encoding.UTF8.GetString(plainText);
-        return resultStr.TrimEnd('\0');
+        return Encoding.UTF8.GetString(plainText).TrimEnd('\0');
     }
 
     /// <summary>

@@ -105,7 +105,7 @@ public class AccelerateSunUI : MonoBehaviour
             add4HBtnNumText.text = (m_params.fruit_accelerate_duration / 3600).ToString("0.#");
         }
         // Grow time is in seconds and shown as hours rounded to two places, e.g. 9000 shows 2.5.
-        bottomInfoBarText.text = "每个苹果需消耗"+ Constant.WaterNumFormat((decimal)m_params.fruit_grow_water_count)+"水滴，苹果自然成熟需要" +System.Math.Round((double)(m_params.fruit_grow_time / 3600f),2) + "小时";
+        bottomInfoBarText.text = "每个苹果需消耗"+ Constant.WaterNumFormat((decimal)m_params.fruit_grow_water_count)+"水滴，苹果自然成熟需要" +System.Math.Round(m_params.fruit_grow_time / 3600f,2) + "小时";
 
         InitButton(ripeNowBtn, m_params.fruit_mature_used_times, m_params.fruit_mature_day_free_times);
         InitButton(add4HBtn, m_params.fruit_accelerate_used_times, m_params.fruit_accelerate_day_free_times);

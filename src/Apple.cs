@@ -172,7 +172,7 @@ public class Apple:Fruit
             // Counts local growth once per timer tick so that later stage maths stays current.
             growTime++;
             
-            float v = (maxTime - s) / (float) maxTime;
+            float v = (maxTime - s) / maxTime;
             timeBar.progressBar.value = v;
             if (s == 0.0f && GROW_STATE < GrowState.RIPE)
             {

@@ -50,21 +50,21 @@ public class AudioCtrl : MonoBehaviour
 
     public void PlayMergeAudio()
     {
-        AudioSource audioSource2 = Instantiate(effectsAS, transform) as AudioSource;
+        AudioSource audioSource2 = Instantiate(effectsAS, transform);
         audioSource2.clip = merge;
         audioSource2.Play();
         Destroy(audioSource2.gameObject, audioSource2.clip.length);
     }
     public void PlayRewardAudio()
     {
-        AudioSource audioSource2 = Instantiate(effectsAS, transform) as AudioSource;
+        AudioSource audioSource2 = Instantiate(effectsAS, transform);
         audioSource2.clip = reward;
         audioSource2.Play();
         Destroy(audioSource2.gameObject, audioSource2.clip.length);
     }
     public void PlayWinAudio()
     {
-        AudioSource audioSource2 = Instantiate(effectsAS, transform) as AudioSource;
+        AudioSource audioSource2 = Instantiate(effectsAS, transform);
         audioSource2.clip = win;
         audioSource2.Play();
         Destroy(audioSource2.gameObject, audioSource2.clip.length);

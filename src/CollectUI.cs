@@ -117,7 +117,7 @@ public class CollectUI: MonoBehaviour
 
     private void SetBtnsAdReceive()
     {
-        multiRate.gameObject.SetActive(true);
+        multiRate.SetActive(true);
         imgRate.sprite = GetSpriteRate(1);
         imgRate.SetNativeSize();
 
@@ -133,7 +133,7 @@ public class CollectUI: MonoBehaviour
 
     private void SetBtnsRateReceive()
     {
-        multiRate.gameObject.SetActive(true);
+        multiRate.SetActive(true);
         imgRate.sprite = GetSpriteRate(_uiParams.adRate);
         imgRate.SetNativeSize();
 
@@ -161,7 +161,7 @@ public class CollectUI: MonoBehaviour
 
     private void SetBtnsDirectReceive()
     {
-        multiRate.gameObject.SetActive(false);
+        multiRate.SetActive(false);
         singleRate.gameObject.SetActive(true);
         btnRewardFree.gameObject.SetActive(false);
         btnClose.gameObject.SetActive(false);

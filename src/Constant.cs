@@ -479,13 +479,13 @@ public static class Constant
         if (obj != null)
         {
             StopSwayAnimation(obj);
-            LeanTween.rotateZ(obj.gameObject, -15, 0.1f).setOnComplete(() =>
+            LeanTween.rotateZ(obj, -shakingAge, 0.1f).setOnComplete(() =>
             {
-                LeanTween.rotateZ(obj.gameObject, shakingAge, shakingV).setOnComplete(() =>
+                LeanTween.rotateZ(obj, shakingAge, shakingV).setOnComplete(() =>
                 {
-                    LeanTween.rotateZ(obj.gameObject, -15, shakingV).setOnComplete(() =>
+                    LeanTween.rotateZ(obj, -shakingAge, shakingV).setOnComplete(() =>
                     {
-                        LeanTween.rotateZ(obj.gameObject, 0, 0.1f);
+                        LeanTween.rotateZ(obj, 0, 0.1f);
                     });
                 });
             });
@@ -500,8 +500,8 @@ public static class Constant
     {
         if (obj != null)
         {
-            LeanTween.cancel(obj.gameObject);
-            obj.gameObject.transform.rotation = Quaternion.identity;
+            LeanTween.cancel(obj);
+            obj.transform.rotation = Quaternion.identity;
         }
     }
     #endregion

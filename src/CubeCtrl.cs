@@ -6,7 +6,7 @@ public class CubeCtrl : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        LeanTween.move((GameObject)gameObject, new Vector2(1, 1), 2f);
+        LeanTween.move(gameObject, new Vector2(1, 1), 2f);
     }
 
     // Update is called once per frame

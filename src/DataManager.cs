@@ -90,7 +90,7 @@ public class DataManager
     /// </summary>
     public static void LoadString(string str, string fileName)
     {
-        if (all.TryGetValue(fileName, out var listOut))
+        if (all.TryGetValue(fileName, out _))
         {
             all.Remove(fileName);
         }

@@ -314,7 +314,6 @@ public class EffectsManager : MonoBehaviour
         AddGrassAnimaPos(pos);
         var trfObj = GameMain.GetInstance().grassArray[gid];
         trfObj.gameObject.SetActive(true);
-        float time = 1f;
         // The scene scale for grass is 100, so it pops from zero to 100 over 0.5s.
         GameMain.GetInstance().grassArray[gid].state.SetAnimation(0, "stand_1", false);
         trfObj.gameObject.transform.localScale = Vector3.zero;
@@ -360,7 +359,7 @@ public class EffectsManager : MonoBehaviour
         if (t != null)
         {
 
-            GameObject targEffObj = Instantiate(bigAppleLight1EffectFrame, t) as GameObject;
+            GameObject targEffObj = Instantiate(bigAppleLight1EffectFrame, t);
             SkeletonAnimation tempSk = targEffObj.GetComponentInChildren<SkeletonAnimation>();
             tempSk.gameObject.layer = LayerMask.NameToLayer("UI");
             // This mirrors the child skeleton's offset around t so that the skeleton, not the

@@ -26,7 +26,7 @@ public class EventBus
         if (_map.ContainsKey(eventName)) {
             // A copy is run, so a listener may add or remove listeners for the same event during
             // Emit (as TaskSpecialUI does when it closes on NATIVE_TASK_SUCCESS).
-            new List<Action<object>>(_map[eventName]).ForEach(x => (x as Action<object>)?.Invoke(eventData));
+            new List<Action<object>>(_map[eventName]).ForEach(x => x?.Invoke(eventData));
         }
     }
 

@@ -686,7 +686,6 @@ public class GameCtrl : MonoBehaviour
     public void OpenFruitMarketUI()
     {
         JSONObject requestJo = new JSONObject();
-        var tempSelf = this;
         // The panel opens only after the server replies. On failure a toast tells why.
         MySentManager.GetInstance().PostRequest("game/market/info", requestJo,
           delegate (JSONObject jo)
@@ -698,12 +697,12 @@ public class GameCtrl : MonoBehaviour
               // Replaces the object from GetParamsInstance with a fresh one parsed from the "data"
               // field, so the earlier value is not used.
               fruitMarketUIParams = JsonUtility.FromJson<FruitMarketUI.FruitMarketUIParams>(jo.ToString());
-              tempSelf.fruitMarketUI.GetComponent<FruitMarketUI>().Init(fruitMarketUIParams);
-              tempSelf.fruitMarketUI.SetActive(true);
+              fruitMarketUI.GetComponent<FruitMarketUI>().Init(fruitMarketUIParams);
+              fruitMarketUI.SetActive(true);
           },
           delegate (string error)
           {
-              tempSelf.OpenToastUI(error);
+              OpenToastUI(error);
           }
         );
 
@@ -862,8 +861,7 @@ public class GameCtrl : MonoBehaviour
 
         public static void InvokeKeyAndRemove(string key, string data = null)
         {
-            // TryGetValue overwrites this new object, so it is never used.
-            Handlers handlers = new Handlers();
+            Handlers handlers;
             // An unknown key is ignored. The entry is removed before its callback runs, so the
             // callback may register the same key again.
             if (eventDictionary.TryGetValue(key, out handlers))
@@ -875,7 +873,7 @@ public class GameCtrl : MonoBehaviour
 
         public static void InvokeKey(string key, string data = null)
         {
-            Handlers handlers = new Handlers();
+            Handlers handlers;
             // Leaves the entry in place, so the callback can fire again on later calls.
             if (eventDictionary.TryGetValue(key, out handlers))
             {

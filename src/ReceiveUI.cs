@@ -96,7 +96,7 @@ public class ReceiveUI : MonoBehaviour
 
     private void SetBtnsAdReceive()
     {
-        this.multiRate.gameObject.SetActive(true);
+        this.multiRate.SetActive(true);
         // Rate sprite index 1 is shown because a single-ad claim is not multiplied.
         this.imgRate.sprite = this.GetSpriteRate(1);
         this.imgRate.SetNativeSize();
@@ -118,7 +118,7 @@ public class ReceiveUI : MonoBehaviour
 
     private void SetBtnsRateReceive()
     {
-        this.multiRate.gameObject.SetActive(true);
+        this.multiRate.SetActive(true);
         // Throws if the server rate is below 1 or greater than the number of rate sprites.
         this.imgRate.sprite = this.GetSpriteRate(this._uiParams.adRate);
         this.imgRate.SetNativeSize();
@@ -139,7 +139,7 @@ public class ReceiveUI : MonoBehaviour
 
     private void SetBtnsDirectReceive()
     {
-        this.multiRate.gameObject.SetActive(false);
+        this.multiRate.SetActive(false);
         this.singleRate.gameObject.SetActive(true);
         this.btnReceiveFree.gameObject.SetActive(false);
         this.btnClose.gameObject.SetActive(false);

@@ -51,7 +51,7 @@ public class SettingUI : MonoBehaviour
     //初始化成“联系我们”页面的UI
     public void InitApproveUI()
     {
-        contactWay.gameObject.SetActive(true);
+        contactWay.SetActive(true);
         accountCancellationBtn.gameObject.SetActive(false);
         signoutBtn.gameObject.SetActive(false);
     }

@@ -76,8 +76,7 @@ public class Sunshine : MonoBehaviour
                                                         var v1 = transform.position;
                                                         var sca = transform.localScale;
                                                         CollectUI.UIParams colPra = new CollectUI.UIParams();
-                                                        var adRewardType = jo["data"]["ad"]["reward_type"].ToInt();
-                                                        colPra.adRewardType = adRewardType;
+                                                        colPra.adRewardType = jo["data"]["ad"]["reward_type"].ToInt();
                                                         colPra.collectType = CollectUI.CollectType.SingleSunlight;
 
                                                         colPra.collectNum = jo["data"]["count"].ToInt();

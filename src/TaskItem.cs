@@ -46,7 +46,7 @@ public class TaskItem : MonoBehaviour
         int total = (int)itemData["config"]["count"].i;
 
         // A target of zero or less shows an empty bar rather than dividing by zero.
-        this.barProgress.value = total > 0 ? (float)count / (float)total : 0;
+        this.barProgress.value = total > 0 ? (float)count / total : 0;
         this.textProgress.text = count + "/" + total;
 
         this.SetRewardInfo(itemData["reward"]);

@@ -98,7 +98,7 @@ public class TurntableCompleteUI : MonoBehaviour
 
     private void SetBtnsAdReceive()
     {
-        multiRate.gameObject.SetActive(true);
+        multiRate.SetActive(true);
         imgRate.sprite = GetSpriteRate(1);
         imgRate.SetNativeSize();
 
@@ -119,7 +119,7 @@ public class TurntableCompleteUI : MonoBehaviour
 
     private void SetBtnsRateReceive()
     {
-        multiRate.gameObject.SetActive(true);
+        multiRate.SetActive(true);
         imgRate.sprite = GetSpriteRate(_uiParams.adRate);
         imgRate.SetNativeSize();
 
@@ -140,7 +140,7 @@ public class TurntableCompleteUI : MonoBehaviour
 
     private void SetBtnsDirectReceive()
     {
-        multiRate.gameObject.SetActive(false);
+        multiRate.SetActive(false);
         singleRate.gameObject.SetActive(true);
         btnReceiveFree.gameObject.SetActive(false);
         btnClose.gameObject.SetActive(false);

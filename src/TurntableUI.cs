@@ -108,9 +108,9 @@ public class TurntableUI : MonoBehaviour
 		if (jo != null && !jo.IsNull)
 		{
 			JSONObject userPacketData = jo["packet"];
-			textCoinNum.text	= Constant.ConvertToKMG((decimal)userPacketData["gold"].i, 2);
-			textDripNum.text	= Constant.ConvertToKMG((decimal)userPacketData["water"].i, 2);
-			textSunlightNum.text = Constant.ConvertToKMG((decimal)userPacketData["sun"].i, 2);
+			textCoinNum.text	= Constant.ConvertToKMG(userPacketData["gold"].i, 2);
+			textDripNum.text	= Constant.ConvertToKMG(userPacketData["water"].i, 2);
+			textSunlightNum.text = Constant.ConvertToKMG(userPacketData["sun"].i, 2);
 			textResetTime.text	= strResetTimeFmt.Replace("{time}", GetResetTime());
 			imgAdIcon.gameObject.SetActive(jo["is_ad"].b);
 			textLotteryTimes.text = jo["used_times"].i + "/" + jo["total_times"].i;
