@@ -7,7 +7,7 @@ public class ButtonClickInterval : MonoBehaviour
     private Button btn;
     private bool isClick = false;
     private float intervalV = 1;
-    private float intervalTiem;
+    private float intervalTime;
 
     void Start()
     {
@@ -18,7 +18,7 @@ public class ButtonClickInterval : MonoBehaviour
             Debug.Log("-------------is click " + transform.name);
             btn.interactable = false;
             isClick = true;
-            intervalTiem = 0;
+            intervalTime = 0;
         });
     }
 
@@ -33,7 +33,7 @@ public class ButtonClickInterval : MonoBehaviour
 
     void OnDisable()
     {
-        intervalTiem = 0;
+        intervalTime = 0;
         isClick = false;
         GetBtn().interactable = true;
     }
@@ -42,10 +42,10 @@ public class ButtonClickInterval : MonoBehaviour
     {
         if (isClick)
         {
-            intervalTiem += Time.deltaTime;
-            if (intervalTiem > intervalV)
+            intervalTime += Time.deltaTime;
+            if (intervalTime > intervalV)
             {
-                intervalTiem = 0;
+                intervalTime = 0;
                 isClick = false;
                 btn.interactable = true;
             }

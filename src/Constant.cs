@@ -284,31 +284,31 @@ public static class Constant
         return Mathf.RoundToInt((m * 0.001f));
     }
     //获得时间戳 如果为true则返回秒级别，否则返回毫秒级别
-    public static string GetTimeStampStr(bool bflag = false)
+    public static string GetTimeStampStr(bool inSeconds = false)
     {
-        return "?v=" + GetTimeStamp(bflag);
+        return "?v=" + GetTimeStamp(inSeconds);
     }
-    public static long GetTimeStamp(bool bflag = true)
+    public static long GetTimeStamp(bool inSeconds = true)
     {
-        TimeSpan cha = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0));
+        TimeSpan elapsed = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0));
         long t;
-        if (bflag)
+        if (inSeconds)
         {
-            t = Convert.ToInt64(cha.TotalSeconds);  //精确到秒
+            t = Convert.ToInt64(elapsed.TotalSeconds);  //精确到秒
         }
         else
         {
-            t = Convert.ToInt64(cha.TotalMilliseconds);//精确到毫秒
+            t = Convert.ToInt64(elapsed.TotalMilliseconds);//精确到毫秒
         }
         return t;
     }
 
     private static float keyL;
-    public static string GetEventKay()
+    public static string GetEventKey()
     {
-        TimeSpan cha = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0));
+        TimeSpan elapsed = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0));
         keyL += 57.29578f;
-        return Convert.ToInt64(cha.TotalMilliseconds).ToString() + keyL.ToString();
+        return Convert.ToInt64(elapsed.TotalMilliseconds).ToString() + keyL.ToString();
     }
 
     public static bool IsURLStr(string s)
@@ -469,7 +469,7 @@ public static class Constant
     }
     //中心旋转z轴摇晃
     private const float shakingV = 0.2f;
-    private const float shakingAge = 15;
+    private const float shakingAngle = 15;
     /// <summary>
     /// 开启摇摆动画
     /// </summary>
@@ -479,11 +479,11 @@ public static class Constant
         if (obj != null)
         {
             StopSwayAnimation(obj);
-            LeanTween.rotateZ(obj, -shakingAge, 0.1f).setOnComplete(() =>
+            LeanTween.rotateZ(obj, -shakingAngle, 0.1f).setOnComplete(() =>
             {
-                LeanTween.rotateZ(obj, shakingAge, shakingV).setOnComplete(() =>
+                LeanTween.rotateZ(obj, shakingAngle, shakingV).setOnComplete(() =>
                 {
-                    LeanTween.rotateZ(obj, -shakingAge, shakingV).setOnComplete(() =>
+                    LeanTween.rotateZ(obj, -shakingAngle, shakingV).setOnComplete(() =>
                     {
                         LeanTween.rotateZ(obj, 0, 0.1f);
                     });

@@ -53,7 +53,7 @@ public class HelpUI : MonoBehaviour
     public GameObject shieldBg;
 
     private const string TITLE_TEXT_COLOR = "FD9927";
-    private const string TITLE_FUNT_SIZE = "40";
+    private const string TITLE_FONT_SIZE = "40";
     private const string INFO_FONT_SIZE = "31";
 
     List<string> helpStrList = new List<string>();
@@ -146,10 +146,10 @@ public class HelpUI : MonoBehaviour
     /// 3, 4, 6 and 7 use the target looked up here, and the m_target1 argument is overwritten for
     /// them.
     /// </summary>
-    public void CheckHelp(HelpState stap, GameObject m_target1 = null, GameObject m_target2 = null) {
-        Debug.Log("------------------CheckHelp stap "+ stap);
+    public void CheckHelp(HelpState step, GameObject m_target1 = null, GameObject m_target2 = null) {
+        Debug.Log("------------------CheckHelp stap "+ step);
         var target1 = m_target1;
-        StepNum = stap;
+        StepNum = step;
         switch (StepNum) {
             case HelpState.HelpStep2:
                 target1 = GameMain.GetInstance().waterDrop[0].gameObject;
@@ -275,15 +275,15 @@ public class HelpUI : MonoBehaviour
             //框框时间到下一个状态正式苹果
             case HelpState.HelpStep5:
                 OpenShieldBg();
-                // Every apple gets childnum growth ticks, one second apart, at 0s, 1s, 2s and 3s.
-                float sonjindu = 1f;
-                int childnum = 4;
+                // Every apple gets tickCount growth ticks, one second apart, at 0s, 1s, 2s and 3s.
+                float tickInterval = 1f;
+                int tickCount = 4;
                 for (int i = 0; i < GameMain.GetInstance().appleArray.Length; i++)
                 {
                     int n = i;
-                    for (int y = 0; y < childnum; y++)
+                    for (int y = 0; y < tickCount; y++)
                     {
-                        LeanTween.delayedCall(sonjindu * y, () => {
+                        LeanTween.delayedCall(tickInterval * y, () => {
                             GameMain.GetInstance().appleArray[n].GrowChangeState();
                         });
                     }
@@ -291,7 +291,7 @@ public class HelpUI : MonoBehaviour
 
                 // The continuation fires 0.5s after the last tick (4 x 1 + 0.5 = 4.5s). The shield
                 // blocks input until then.
-                LeanTween.delayedCall(sonjindu * childnum + 0.5f, () => {
+                LeanTween.delayedCall(tickInterval * tickCount + 0.5f, () => {
                     GetInstance().CloseShieldBg();
                     GetInstance().CheckHelp(HelpState.HelpStep6);
                 });

@@ -15,7 +15,7 @@ public class MySentManager : MonoBehaviour {
     /// </summary>
     static MySentManager _instance = null;
     /// <summary>
-    /// Static, so pending callbacks outlive any one instance. Keys from Constant.GetEventKay must
+    /// Static, so pending callbacks outlive any one instance. Keys from Constant.GetEventKey must
     /// be unique, because Dictionary.Add throws on a duplicate key.
     /// </summary>
     static readonly Dictionary<string, Handler> _eventDictionary = new();
@@ -76,7 +76,7 @@ public class MySentManager : MonoBehaviour {
      * @param autoRemove 使用后是否自动销毁
      */
     public string AddMessageHandler(Action<JSONObject> cbSuccess = null, Action<string> cbFail = null, bool autoRemove = true) {
-        string handler = Constant.GetEventKay();
+        string handler = Constant.GetEventKey();
         Handler hd = new Handler(cbSuccess, cbFail, autoRemove);
         _eventDictionary.Add(handler, hd);
         return handler;
@@ -149,7 +149,7 @@ public class MySentManager : MonoBehaviour {
     }
 
     /** 请求安装权限 */
-    public void RequestInstallPersmission(string pos) {
+    public void RequestInstallPermission(string pos) {
         JSONObject param = new JSONObject();
         param.AddField("pos", pos);
         JSONObject d = new JSONObject();
@@ -215,7 +215,7 @@ public class MySentManager : MonoBehaviour {
         return UnityBridge.CallStatic<bool>("isActiveAppAdPermission");
     }
 
-    public void RequestActivePersmission(string pos) {
+    public void RequestActivePermission(string pos) {
         AndroidJavaClass UnityBridge = new AndroidJavaClass("com.meltadex.game.pgdd.UnityBridge");
         UnityBridge.CallStatic("requestActivePersmission", pos);
     }

@@ -47,8 +47,8 @@ public class PadSignIn : MonoBehaviour
         else
         {
             // 等待签到的那一项的信息
-            JSONObject watingSignInInfo = this.FindWatingSignInInfo(signInData);
-            this.ShowSignInBtn(watingSignInInfo);
+            JSONObject waitingSignInInfo = this.FindWaitingSignInInfo(signInData);
+            this.ShowSignInBtn(waitingSignInInfo);
         }
     }
 
@@ -160,7 +160,7 @@ public class PadSignIn : MonoBehaviour
     /// </summary>
     /// <param name="signInData"></param>
     /// <returns></returns>
-    private JSONObject FindWatingSignInInfo(JSONObject signInData)
+    private JSONObject FindWaitingSignInInfo(JSONObject signInData)
     {
         if (signInData == null || signInData.IsNull)
         {

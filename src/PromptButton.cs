@@ -11,11 +11,11 @@ public class PromptButton : MonoBehaviour
     public Text numText;
 
     float shakingV = 0.2f;
-    float shakingAge = 15;
+    float shakingAngle = 15;
 
     public bool isOpenTips = false;
 
-    public void SetRewardelpNum(int num)
+    public void SetRewardHelpNum(int num)
     {
         tipsText.text = "看完1次广告:提示+"+ num;
     }
@@ -56,10 +56,10 @@ public class PromptButton : MonoBehaviour
     {
         // Stopping first cancels any pending shake or delay on the image, so calls never stack.
         StopShakingAnimation();
-        LeanTween.rotateZ(btnImage.gameObject,-shakingAge, shakingV * 0.5f).setOnComplete(()=>{
-            LeanTween.rotateZ(btnImage.gameObject, shakingAge, shakingV).setOnComplete(() =>
+        LeanTween.rotateZ(btnImage.gameObject,-shakingAngle, shakingV * 0.5f).setOnComplete(()=>{
+            LeanTween.rotateZ(btnImage.gameObject, shakingAngle, shakingV).setOnComplete(() =>
             {
-                LeanTween.rotateZ(btnImage.gameObject, -shakingAge, shakingV).setOnComplete(() =>
+                LeanTween.rotateZ(btnImage.gameObject, -shakingAngle, shakingV).setOnComplete(() =>
                 {
                     LeanTween.rotateZ(btnImage.gameObject, 0, shakingV * 0.5f).setOnComplete(()=>
                     {

@@ -123,7 +123,7 @@ public class TaskJumpController
                 
         // Permission is requested first; the user has to tap the task again once it is granted.
         if(!MySentManager.GetInstance().IsActiveAppAdPermission()) {
-            MySentManager.GetInstance().RequestActivePersmission(taskInfo["pos"].str);
+            MySentManager.GetInstance().RequestActivePermission(taskInfo["pos"].str);
             return;
         }
                 

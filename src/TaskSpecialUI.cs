@@ -58,7 +58,7 @@ public class TaskSpecialUI : MonoBehaviour
             }
 
             if(!MySentManager.GetInstance().IsActiveAppAdPermission()) {
-                MySentManager.GetInstance().RequestActivePersmission(_taskInfo["pos"].str);
+                MySentManager.GetInstance().RequestActivePermission(_taskInfo["pos"].str);
                 return;
             }
                 

@@ -414,14 +414,14 @@ public class TurntableUI : MonoBehaviour
 		JSONObject plateItem = arraySpin[index];
 		// The angle to undo the current rotation back to 0, so the final angle depends only on the
 		// target slot.
-		float curAge = objTurntablePlate.transform.localRotation.eulerAngles.z % 360;
-		curAge = curAge > 0 ? 360 - curAge : 0 - curAge;
+		float curAngle = objTurntablePlate.transform.localRotation.eulerAngles.z % 360;
+		curAngle = curAngle > 0 ? 360 - curAngle : 0 - curAngle;
 
 		RunningLightAnimation();
 
 		// Three full turns backward (-1080), then slot offsets of 45° each for eight slots, with a
 		// 22.5° half-slot shift. For index 0 that is 45 - 22.5 = 22.5° past the base.
-		LeanTweenExt.LeanRotateAroundLocal(objTurntablePlate, Vector3.forward, curAge - 1080f - 22.5f + 45f * (index + 1), 3f).setEaseInOutExpo().setOnComplete(() =>
+		LeanTweenExt.LeanRotateAroundLocal(objTurntablePlate, Vector3.forward, curAngle - 1080f - 22.5f + 45f * (index + 1), 3f).setEaseInOutExpo().setOnComplete(() =>
 		{
 			RewardLightAnimation();
 			// The delay is tied to the plate so cancelling the plate's tweens also drops the

@@ -200,7 +200,7 @@ public class CallerJobsTests
                 m.ShowInsterAd("i1");
                 m.ReportAppLog("level_end", "{\"n\":1}");
                 m.SetMaxLevel(12);
-                m.RequestInstallPersmission("install_pos");
+                m.RequestInstallPermission("install_pos");
             }, "wait 0.1");
         }
         finally { EventBus.GetInstance().RemoveListener(EventDef.NATIVE_TASK_SUCCESS, onNative); }
@@ -237,7 +237,7 @@ public class CallerJobsTests
     public void Prompt_button_shows_its_count_or_the_ad_tips_and_shakes_until_stopped()
     {
         var pb = GameMain.GetInstance().gameMenu.transform.Find("promptBtn").GetComponent<PromptButton>();
-        pb.SetRewardelpNum(2);
+        pb.SetRewardHelpNum(2);
         pb.SetNumText(3);
         Assert.Contains("promptBtn/numText = x3", Play(null, "show MainCanvas/GameMenu/promptBtn"));
         Assert.False(pb.playerImg.activeSelf);
