@@ -183,19 +183,19 @@ public class AccelerateSunUI : MonoBehaviour
         btn.GetComponent<Image>().sprite = btnWhiteBGS;
         btn.GetComponent<Image>().SetNativeSize();
         // Remaining daily uses; any button above zero turns the red dot back on.
-        int num = 0;
+        int remainingUses = 0;
         if(btn == add4HBtn)
         {
-            num = (int)(_params.fruit_accelerate_day_times - _params.fruit_accelerate_used_times);
+            remainingUses = (int)(_params.fruit_accelerate_day_times - _params.fruit_accelerate_used_times);
             btn.transform.Find("textImage").GetComponent<Image>().sprite = add4HBtnTextS;
         }
         else if(btn == ripeNowBtn)
         {
-            num = (int)(_params.fruit_mature_day_times - _params.fruit_mature_used_times);
+            remainingUses = (int)(_params.fruit_mature_day_times - _params.fruit_mature_used_times);
             btn.transform.Find("textImage").GetComponent<Image>().sprite = ripeNowBtnTextS;
         }
         btn.transform.Find("textImage").GetComponent<Image>().SetNativeSize();
-        if(num > 0)
+        if(remainingUses > 0)
         {
             GameMain.GetInstance().ShowRedDotAccelerateSun();
         }

@@ -233,10 +233,10 @@ public class Apple:Fruit
     {
         if (accelerate_duration > 0)
         {
-            float dis = GameMain.GetInstance().GetGameData().config.fruit_grow_time - growTime;
-            if (dis < accelerate_duration)
+            float remainingGrowTime = GameMain.GetInstance().GetGameData().config.fruit_grow_time - growTime;
+            if (remainingGrowTime < accelerate_duration)
             {
-                accelerate_duration = dis;
+                accelerate_duration = remainingGrowTime;
             }
 
             return accelerate_duration / GameMain.GetInstance().GetGameData().config.fruit_grow_time *

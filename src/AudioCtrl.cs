@@ -50,23 +50,23 @@ public class AudioCtrl : MonoBehaviour
 
     public void PlayMergeAudio()
     {
-        AudioSource audioSource2 = Instantiate(effectsAS, transform);
-        audioSource2.clip = merge;
-        audioSource2.Play();
-        Destroy(audioSource2.gameObject, audioSource2.clip.length);
+        AudioSource audioSource = Instantiate(effectsAS, transform);
+        audioSource.clip = merge;
+        audioSource.Play();
+        Destroy(audioSource.gameObject, audioSource.clip.length);
     }
     public void PlayRewardAudio()
     {
-        AudioSource audioSource2 = Instantiate(effectsAS, transform);
-        audioSource2.clip = reward;
-        audioSource2.Play();
-        Destroy(audioSource2.gameObject, audioSource2.clip.length);
+        AudioSource audioSource = Instantiate(effectsAS, transform);
+        audioSource.clip = reward;
+        audioSource.Play();
+        Destroy(audioSource.gameObject, audioSource.clip.length);
     }
     public void PlayWinAudio()
     {
-        AudioSource audioSource2 = Instantiate(effectsAS, transform);
-        audioSource2.clip = win;
-        audioSource2.Play();
-        Destroy(audioSource2.gameObject, audioSource2.clip.length);
+        AudioSource audioSource = Instantiate(effectsAS, transform);
+        audioSource.clip = win;
+        audioSource.Play();
+        Destroy(audioSource.gameObject, audioSource.clip.length);
     }
 }

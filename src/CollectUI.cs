@@ -209,9 +209,9 @@ public class CollectUI: MonoBehaviour
         btnRewardFree.onClick.RemoveAllListeners();
     }
 
-    private Sprite GetSpriteRewardIcon(CollectType receiveType)
+    private Sprite GetSpriteRewardIcon(CollectType collectType)
     {
-        switch (receiveType)
+        switch (collectType)
         {
             case CollectType.MultiSunlight:
                 return spIconSunlight;
@@ -226,9 +226,9 @@ public class CollectUI: MonoBehaviour
         }
     }
 
-    private Sprite GetSpriteTitle(CollectType receiveType)
+    private Sprite GetSpriteTitle(CollectType collectType)
     {
-        switch (receiveType)
+        switch (collectType)
         {
             case CollectType.MultiSunlight:
                 return spTextMultiSunlight;
@@ -243,9 +243,9 @@ public class CollectUI: MonoBehaviour
         }
     }
 
-    private string GetPosCollect(CollectType receiveType)
+    private string GetPosCollect(CollectType collectType)
     {
-        switch (receiveType)
+        switch (collectType)
         {
             case CollectType.MultiSunlight:
                 return "sun_collect";
@@ -261,9 +261,9 @@ public class CollectUI: MonoBehaviour
         }
     }
 
-    private string GetURLCollect(CollectType receiveType)
+    private string GetURLCollect(CollectType collectType)
     {
-        switch (receiveType)
+        switch (collectType)
         {
             case CollectType.MultiSunlight:
                 return "game/sun/collect";

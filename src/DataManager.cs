@@ -164,18 +164,18 @@ public class DataManager
     public static string GetErrorData(string code)
     {
         int index = 0;
-        if (!all.TryGetValue("errorData",out var dic))
+        if (!all.TryGetValue("errorData",out var rows))
         {
             return null;
         }
         
-        for (int i = 1; i < dic.Count; i++)
+        for (int i = 1; i < rows.Count; i++)
         {
-            if (i > 0 && dic[i].Count != dic[0].Count)
+            if (i > 0 && rows[i].Count != rows[0].Count)
             {
                 break;
             }
-            string key = dic[i][0];
+            string key = rows[i][0];
             if (code == key)
             {
                 index = i;
@@ -183,7 +183,7 @@ public class DataManager
             }
         }
 
-        return dic[index][2];
+        return rows[index][2];
     }
     
     /// <summary>

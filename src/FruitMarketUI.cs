@@ -101,8 +101,8 @@ public class FruitMarketUI : MonoBehaviour
         priceTitleText.text = m_params.price_title;
         
         // Server timestamp sets the hour used to mark the current price entry as now.
-        DateTime ts = Constant.TimeStampToDateTime(m_params.ts.ToString());
-        nowHour = ts.Hour;
+        DateTime serverTime = Constant.TimeStampToDateTime(m_params.ts.ToString());
+        nowHour = serverTime.Hour;
         InitDefaultPriceIndex();
         RefreshPriceUI();
         CheckShowPriceBtn();
@@ -114,17 +114,17 @@ public class FruitMarketUI : MonoBehaviour
     /// </summary>
     void CheckShowPriceBtn()
     {
-        int num = 0;
+        int hiddenPriceCount = 0;
         for (int i = 0; i < _params.price_items.Length; i++)
         {
             Debug.Log(Constant.IsNumber(_params.price_items[i].price).ToString() + "");
             if (Constant.IsNumber(_params.price_items[i].price) == false)
             {
-                num++;
+                hiddenPriceCount++;
             }
         }
 
-        if (num > 0)
+        if (hiddenPriceCount > 0)
         {
             showPriceBtn.GetComponent<ButtonClickInterval>().enabled = true;
             showPriceBtn.interactable = true;
@@ -205,28 +205,28 @@ public class FruitMarketUI : MonoBehaviour
         RefreshPriceUI();
     }
 
-    void SetPriceItemUI(PriceItem pIUI, PriceDataItem pDataI)
+    void SetPriceItemUI(PriceItem priceItem, PriceDataItem priceData)
     {
-        pIUI.pricelText.text = pDataI.price + "";
-        pIUI.timeText.text = pDataI.time.ToString() + "时";
+        priceItem.pricelText.text = priceData.price + "";
+        priceItem.timeText.text = priceData.time.ToString() + "时";
 
-        if (nowHour == pDataI.time)
+        if (nowHour == priceData.time)
         {
-            pIUI.timeText.text = "当前";
+            priceItem.timeText.text = "当前";
 
-            pIUI.bg1.color = Color.white;
-            pIUI.bg2.color = Color.white;
-            pIUI.pricelText.color = textRedColor;
-            pIUI.timeText.color = textRedColor;
+            priceItem.bg1.color = Color.white;
+            priceItem.bg2.color = Color.white;
+            priceItem.pricelText.color = textRedColor;
+            priceItem.timeText.color = textRedColor;
         }
         else
         {
-            pIUI.timeText.text = pDataI.time.ToString() + "时";
+            priceItem.timeText.text = priceData.time.ToString() + "时";
 
-            pIUI.bg1.color = priceItemBg1Color;
-            pIUI.bg2.color = priceItemBg2Color;
-            pIUI.pricelText.color = textColor;
-            pIUI.timeText.color = textColor;
+            priceItem.bg1.color = priceItemBg1Color;
+            priceItem.bg2.color = priceItemBg2Color;
+            priceItem.pricelText.color = textColor;
+            priceItem.timeText.color = textColor;
         }
     }
 

@@ -237,9 +237,9 @@ public class GameCtrl : MonoBehaviour
     /// <summary>
     /// play turntable reward animation
     /// </summary>
-    /// <param name="targetPV"></param>
+    /// <param name="targetPosition"></param>
     /// <param name="onComplete"></param>
-    public void PlayTurntableRewardAnimation(Constant.RewardType rt, Vector3 pV, Vector3 targetPV, int n, Action onComplete)
+    public void PlayTurntableRewardAnimation(Constant.RewardType rt, Vector3 startPosition, Vector3 targetPosition, int amount, Action onComplete)
     {
 
         AudioCtrl.GetInstance().PlayRewardAudio();
@@ -248,13 +248,13 @@ public class GameCtrl : MonoBehaviour
         // capped at 10, and 10 to 100 inclusive always 5. For example 7 gives 7, 50 gives 5, 250
         // gives 2, 5000 gives 10. A value from 100 to 199 gives 1, and zero or negative gives
         // none.
-        if (n < 10)
+        if (amount < 10)
         {
-            total = n;
+            total = amount;
         }
-        else if (n > 100)
+        else if (amount > 100)
         {
-            total = n / 100;
+            total = amount / 100;
             if (total > 10)
             {
                 total = 10;
@@ -272,19 +272,19 @@ public class GameCtrl : MonoBehaviour
 
         for (int i = 0; i < total; i++)
         {
-            var tG = Instantiate(rewardPrf, GameMain.GetInstance().mainCanvas.transform);
+            var coin = Instantiate(rewardPrf, GameMain.GetInstance().mainCanvas.transform);
 
             // Scatters each coin up to half a unit either way on x and y around the start point so
             // they do not stack.
-            tG.transform.position = pV + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f);
+            coin.transform.position = startPosition + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f);
 
             // A random start delay of 0.1 to 0.5 seconds staggers the coins so they arrive one
             // after another rather than as a block.
             LeanTween.delayedCall(UnityEngine.Random.Range(0.1f, 0.5f), () =>
             {
-                tG.LeanMove(targetPV, 1.0f).setEaseInBack().setOnComplete(() =>
+                coin.LeanMove(targetPosition, 1.0f).setEaseInBack().setOnComplete(() =>
                 {
-                    GameObject.DestroyImmediate(tG);
+                    GameObject.DestroyImmediate(coin);
                     // The lambdas share the captured local, so each finished coin counts it down
                     // and only the last one reaches zero and fires onComplete once. If total is
                     // zero or less the loop never runs and onComplete is never called.
@@ -322,7 +322,7 @@ public class GameCtrl : MonoBehaviour
         return result;
     }
 
-    public void PlayRewardAnimation(Constant.RewardType rt, Vector3 pV, Action onComplete)
+    public void PlayRewardAnimation(Constant.RewardType rt, Vector3 startPosition, Action onComplete)
     {
         AudioCtrl.GetInstance().PlayRewardAudio();
         // The countdown starts at 5 to match the fixed loop count below; if one changes without
@@ -333,15 +333,15 @@ public class GameCtrl : MonoBehaviour
         Vector3 target = GetRewardTargetP(rt);
         for (int i = 0; i < 5; i++)
         {
-            var tG = Instantiate(rewardPrf, GameMain.GetInstance().mainCanvas.transform);
+            var coin = Instantiate(rewardPrf, GameMain.GetInstance().mainCanvas.transform);
 
-            tG.transform.position = pV + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f);
+            coin.transform.position = startPosition + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f);
 
             LeanTween.delayedCall(UnityEngine.Random.Range(0.1f, 0.5f), () =>
             {
-                tG.LeanMove(target, 1.0f).setEaseInBack().setOnComplete(() =>
+                coin.LeanMove(target, 1.0f).setEaseInBack().setOnComplete(() =>
                 {
-                    GameObject.DestroyImmediate(tG);
+                    GameObject.DestroyImmediate(coin);
                     total -= 1;
                     if (total <= 0)
                     {

@@ -71,17 +71,17 @@ public class GrassLauncher : MonoBehaviour
 
     private readonly Dictionary<string, Grass> _map = new Dictionary<string, Grass>();
 
-    public void Refresh(List<GameData.GrassesItem> jo) {
+    public void Refresh(List<GameData.GrassesItem> grasses) {
         // Until tutorial step 10 every grass stays hidden and no countdown starts.
         if (HelpUI.StepNum < HelpUI.HelpState.HelpOver)
         {
-            foreach (var item in jo)
+            foreach (var item in grasses)
             {
                 EffectsManager.GetInstance().PlayHideGrass(item.pos);
             }
             return;
         }
-        foreach (var item in jo)
+        foreach (var item in grasses)
         {
             if (!_map.ContainsKey(item.pos))
             {

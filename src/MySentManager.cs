@@ -112,8 +112,8 @@ public class MySentManager : MonoBehaviour {
     public void ADVideo(JSONObject data, Action cbComplete = null, Action<string> cbFail = null) {
         // data is sent to the host as params and is read again for pos when the reply arrives.
         // cbFail receives both host errors and an unfinished view.
-        CallAndroidNativeAsyncFunc("showReward", cbSuccess: (JSONObject res1) => {
-            if (res1["is_complete"].b) {
+        CallAndroidNativeAsyncFunc("showReward", cbSuccess: (JSONObject res) => {
+            if (res["is_complete"].b) {
                 // 【成功】看完视频
                 Debug.Log("视频广告已看完");
                 JSONObject d = new JSONObject();
@@ -134,8 +134,8 @@ public class MySentManager : MonoBehaviour {
 
     public void ShowFullVideoAd(JSONObject data, Action cbComplete = null, Action<string> cbFail = null) {
         // Same shape as ADVideo, but a finished full-screen video sends no condition report.
-        CallAndroidNativeAsyncFunc("showFullVideoAd", cbSuccess: (JSONObject res1) => {
-            if (res1["is_complete"].b) {
+        CallAndroidNativeAsyncFunc("showFullVideoAd", cbSuccess: (JSONObject res) => {
+            if (res["is_complete"].b) {
                 // 【成功】看完视频
                 Debug.Log("全屏视频广告已看完(不是激励视频)");
                 cbComplete?.Invoke();

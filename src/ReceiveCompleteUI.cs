@@ -28,14 +28,14 @@ public class ReceiveCompleteUI : MonoBehaviour
 		string rewardName = GetRewardName(jo["reward"]);
 
 		///奖励倍率
-        int ad_rate = jo["rate"].ToInt();
+        int adRate = jo["rate"].ToInt();
         // A missing or zero rate counts as 1x. spRates[0] is the 1x title, so rates from 1 to
         // spRates.Length are valid.
-        if (ad_rate == 0)
+        if (adRate == 0)
         {
-            ad_rate = 1;
+            adRate = 1;
         }
-		imgTitle.sprite = GetSpriteRate(ad_rate);
+		imgTitle.sprite = GetSpriteRate(adRate);
 		imgTitle.SetNativeSize();
 
 		///奖励图标

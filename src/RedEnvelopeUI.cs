@@ -119,13 +119,13 @@ public class RedEnvelopeUI : MonoBehaviour
             case 1://newPlayerHr 新手红包
                 Debug.Log(" 新手红包" + GameMain.GetInstance().redPacketData.type);
                 GameObject hand = GameMain.GetInstance().hand;
-                Vector2 temp = hand.GetComponent<RectTransform>().sizeDelta;
+                Vector2 handSize = hand.GetComponent<RectTransform>().sizeDelta;
                 hand.SetActive(true);
                 // The shared hand is moved under this pop-up and offset by its own size down and
                 // to the right of the open button.
                 hand.transform.parent = transform;
                 hand.transform.position = openREBtn.transform.position;
-                hand.transform.localPosition += new Vector3(temp.x, -temp.y);
+                hand.transform.localPosition += new Vector3(handSize.x, -handSize.y);
                 playerImage.SetActive(false);
                 // The pulse repeats until the packet is opened; CloseIntactUI cancels it and hides the hand.
                 LeanTween.scale(GameMain.GetInstance().hand, Vector3.one * 1.3f, 0.5f).setRepeat(-1).setOnComplete(() => {

@@ -21,7 +21,7 @@ public class SunLauncher : MonoBehaviour
     SunLauncherParams _params;
 
     private BubbleTips sunBubbleTips;
-    private BigSunshine lastTempBSun;
+    private BigSunshine lastFreeSunshine;
 
     /// <summary>
     /// 开始周期性阳光生成
@@ -73,7 +73,7 @@ public class SunLauncher : MonoBehaviour
         BigSunshine bSunshine = GameMain.GetInstance().GetBigSunshineDefault();
         // The full bubble shows only on a second null in a row, or straight away on fast load, and
         // sunBubbleTips keeps it from being created twice.
-        if (lastTempBSun != null || _params.isFastLoad)
+        if (lastFreeSunshine != null || _params.isFastLoad)
         {
             if (bSunshine == null)
             {
@@ -84,7 +84,7 @@ public class SunLauncher : MonoBehaviour
                 }
             }
         }
-        lastTempBSun = bSunshine;
+        lastFreeSunshine = bSunshine;
         if (bSunshine == null)
         {
             // With no free big-sunshine slot, generation stops until StartContinuaCreateSunshine

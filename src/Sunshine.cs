@@ -15,15 +15,15 @@ public class Sunshine : MonoBehaviour
         {
             hand.gameObject.LeanScale(Vector3.one * .9f, 1).setRepeat(-1);
             hand.gameObject.SetActive(false);
-            float showtime = GameMain.GetInstance().GetGameData().config.sun_fall_duration;
+            float fallDuration = GameMain.GetInstance().GetGameData().config.sun_fall_duration;
             // The hand appears at 30% of the fall duration and fades at 90%, e.g. with a 10s fall
             // it shows from 3s to 9s.
-            float delaytime = showtime * .3f;
-            float showTime = showtime * .6f;
-            LeanTween.delayedCall(hand.gameObject, delaytime, () =>
+            float handShowDelay = fallDuration * .3f;
+            float handShowDuration = fallDuration * .6f;
+            LeanTween.delayedCall(hand.gameObject, handShowDelay, () =>
             {
                 hand.gameObject.SetActive(true);
-                LeanTween.delayedCall(hand.gameObject, showTime, () =>
+                LeanTween.delayedCall(hand.gameObject, handShowDuration, () =>
                 {
                     // The cancel stops the repeating scale tween on the hand before it fades out.
                     LeanTween.cancel(hand.gameObject);
@@ -75,21 +75,21 @@ public class Sunshine : MonoBehaviour
                                                         // gone.
                                                         var v1 = transform.position;
                                                         var sca = transform.localScale;
-                                                        CollectUI.UIParams colPra = new CollectUI.UIParams();
-                                                        colPra.adRewardType = jo["data"]["ad"]["reward_type"].ToInt();
-                                                        colPra.collectType = CollectUI.CollectType.SingleSunlight;
+                                                        CollectUI.UIParams collectParams = new CollectUI.UIParams();
+                                                        collectParams.adRewardType = jo["data"]["ad"]["reward_type"].ToInt();
+                                                        collectParams.collectType = CollectUI.CollectType.SingleSunlight;
 
-                                                        colPra.collectNum = jo["data"]["count"].ToInt();
-                                                        colPra.maxTimes = jo["data"]["total_times"].ToInt();
-                                                        colPra.crtTimes = jo["data"]["used_times"].ToInt();
+                                                        collectParams.collectNum = jo["data"]["count"].ToInt();
+                                                        collectParams.maxTimes = jo["data"]["total_times"].ToInt();
+                                                        collectParams.crtTimes = jo["data"]["used_times"].ToInt();
 
-                                                        colPra.adRate = jo["data"]["rate"].ToInt();
-                                                        colPra.pos = "sun_gain";
-                                                        colPra.uiType = "Sunshine1";
+                                                        collectParams.adRate = jo["data"]["rate"].ToInt();
+                                                        collectParams.pos = "sun_gain";
+                                                        collectParams.uiType = "Sunshine1";
                                                         // Only a successful claim flies a sun to the
                                                         // accelerate button; the UI refreshes with the
                                                         // returned tree data after the flight lands.
-                                                        colPra._closeHandler = (rt, treeJo) =>
+                                                        collectParams._closeHandler = (rt, treeJo) =>
                                                         {
                                                             Debug.Log("----------------OpenCollectUI- rt " + rt);
                                                             if (rt == CollectUI.DoReceiveType.success)
@@ -100,7 +100,7 @@ public class Sunshine : MonoBehaviour
                                                                 });
                                                             }
                                                         };
-                                                        GameCtrl.GetInstance().OpenCollectUI(colPra);
+                                                        GameCtrl.GetInstance().OpenCollectUI(collectParams);
                                                     }
                                                 },
                                                 (error) =>

@@ -96,8 +96,8 @@ public class TaskSpecialUI : MonoBehaviour
         return keys[0];
     }
 
-    private string GetRewardName(string rewardName) {
-        switch (rewardName) {
+    private string GetRewardName(string rewardKey) {
+        switch (rewardKey) {
             case "sun":
                 return "阳光";
             case "water":

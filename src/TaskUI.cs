@@ -66,15 +66,15 @@ public class TaskUI : MonoBehaviour, IOnClickTaskItemBtn
     // 根据任务列表数据创建TaskItemUI界面对象
     private void CreateTaskListItemUI(JSONObject taskListData) {
         // 根据任务列表数据动态调整任务项列表界面的任务项对象个数
-        int sizeDelta = this.GetTaskItemCount(taskListData) - this.objTaskList.transform.childCount;
-        if (sizeDelta > 0) {
+        int diff = this.GetTaskItemCount(taskListData) - this.objTaskList.transform.childCount;
+        if (diff > 0) {
             // 这里一定要指定父节点，不然默认会把克隆对象作为当前脚本挂载对象的子节点
-            for (int i = 0; i < sizeDelta; i++) {
+            for (int i = 0; i < diff; i++) {
                 Instantiate(prefabTaskItem, this.objTaskList.transform);
             }
         }
         else {
-            for (int i = 0; i < -sizeDelta; i++) {
+            for (int i = 0; i < -diff; i++) {
                 // DestroyImmediate is used so childCount and GetComponentsInChildren already
                 // reflect the removal when the rows are initialised next.
                 DestroyImmediate(this.objTaskList.transform.GetChild(0).gameObject);

@@ -228,12 +228,12 @@ public class TurntableCompleteUI : MonoBehaviour
     private void OnClickedAdMultiReceive()
     {
         Debug.Log($"看广告翻倍领取: {_uiParams}");
-        var videoCheckinParams = new JSONObject();
-        videoCheckinParams.AddField("pos", _uiParams.pos);
-        videoCheckinParams.AddField("ui_type", _uiParams.uiType);
+        var adVideoParams = new JSONObject();
+        adVideoParams.AddField("pos", _uiParams.pos);
+        adVideoParams.AddField("ui_type", _uiParams.uiType);
         // The reward is only requested after the ad callback succeeds. An error shows a toast and
         // the popup stays open.
-        MySentManager.GetInstance().ADVideo(videoCheckinParams, () => {
+        MySentManager.GetInstance().ADVideo(adVideoParams, () => {
             DoReceive(true);
         }, (err) => {
             GameCtrl.GetInstance().OpenToastUI(err);
@@ -244,11 +244,11 @@ public class TurntableCompleteUI : MonoBehaviour
     private void OnClickedAdSingleReceive()
     {
         Debug.Log($"看广告单倍领取: {_uiParams}");
-        var videoCheckinParams = new JSONObject();
-        videoCheckinParams.AddField("pos", _uiParams.pos);
-        videoCheckinParams.AddField("ui_type", _uiParams.uiType);
+        var adVideoParams = new JSONObject();
+        adVideoParams.AddField("pos", _uiParams.pos);
+        adVideoParams.AddField("ui_type", _uiParams.uiType);
 
-        MySentManager.GetInstance().ADVideo(videoCheckinParams, () => {
+        MySentManager.GetInstance().ADVideo(adVideoParams, () => {
             DoReceive(false);
         }, (err) => {
             GameCtrl.GetInstance().OpenToastUI(err);

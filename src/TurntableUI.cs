@@ -328,13 +328,13 @@ public class TurntableUI : MonoBehaviour
 
 	private string GetActiveTime()
 	{
-		var timeCycles = new System.Collections.Generic.List<string>();
+		var dayCycles = new System.Collections.Generic.List<string>();
 		// day_cycles are unix timestamps joined as a range, e.g. start " - " end.
 		for (int i = 0; i < _turntableData["day_cycles"].Count; i++)
 		{
-			timeCycles.Add(Constant.unix2Str(_turntableData["day_cycles"][i].i, "yyyy.M.d"));
+			dayCycles.Add(Constant.unix2Str(_turntableData["day_cycles"][i].i, "yyyy.M.d"));
 		}
-		return string.Join(" - ", timeCycles);
+		return string.Join(" - ", dayCycles);
 	}
 
 	private Sprite GetPlateItemName(JSONObject plateItemD)
@@ -436,22 +436,22 @@ public class TurntableUI : MonoBehaviour
 
 	/// <summary>
 	/// A fast chase: one light every 0.01s, with a second light at 1.5× the position. Each full lap
-	/// flips the colour parity p2.
+	/// flips the colour parity.
 	/// </summary>
 	private void RunningLightAnimation()
 	{
 		LeanTween.cancel(objLightBar);
-		int p1 = 0, p2 = 0;
+		int lightIndex = 0, lap = 0;
 		LeanTween.delayedCall(objLightBar, 0.01f, () =>
 		{
-			if (p1 == _arrayLight.Length)
+			if (lightIndex == _arrayLight.Length)
 			{
-				p1 = 0;
-				p2++;
+				lightIndex = 0;
+				lap++;
 			}
-			_arrayLight[p1].ShowColor(p2 % 2);
-			_arrayLight[(int)(p1 * 1.5f) % _arrayLight.Length].ShowColor(p2 % 2);
-			p1++;
+			_arrayLight[lightIndex].ShowColor(lap % 2);
+			_arrayLight[(int)(lightIndex * 1.5f) % _arrayLight.Length].ShowColor(lap % 2);
+			lightIndex++;
 		}).setRepeat(-1);
 	}
 

@@ -20,12 +20,12 @@ public class UserAgreementUI : MonoBehaviour
         // Text's preferredHeight is read after a 0.5 s delay so the layout has settled; the
         // content and the text are then sized to it so the whole agreement scrolls.
         LeanTween.delayedCall(0.5f, delegate () {
-            Vector2 tempV2 = content.sizeDelta;
-            tempV2.y = infoText.preferredHeight;
-            content.sizeDelta = tempV2;
-            Vector2 tempV22 = infoText.GetComponent<RectTransform>().sizeDelta;
-            tempV22.y = infoText.preferredHeight;
-            infoText.GetComponent<RectTransform>().sizeDelta = tempV22;
+            Vector2 contentSize = content.sizeDelta;
+            contentSize.y = infoText.preferredHeight;
+            content.sizeDelta = contentSize;
+            Vector2 textSize = infoText.GetComponent<RectTransform>().sizeDelta;
+            textSize.y = infoText.preferredHeight;
+            infoText.GetComponent<RectTransform>().sizeDelta = textSize;
         });
     }
 

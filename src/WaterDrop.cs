@@ -148,7 +148,7 @@ public class WaterDrop : MonoBehaviour
     /// </summary>
     public float AddWater(float m_waterDropMassNum, bool showEffect = true)
     {
-        float tempValue = WaterDropMassNum;
+        float massBefore = WaterDropMassNum;
         WaterDropMassNum = Mathf.Clamp(WaterDropMassNum + m_waterDropMassNum, 0, waterDropMassNumMAX);
         if (WaterDropMassNum == 0)
         {
@@ -170,8 +170,8 @@ public class WaterDrop : MonoBehaviour
         }
         numText.text = Constant.WaterNumFormat((decimal)WaterDropMassNum);
         // Icon scale runs from 0.5 when empty to 1 when full; half full gives 0.75.
-        Vector3 tempV = Vector3.one * Mathf.Lerp(.5f, 1f, WaterDropMassNum / waterDropMassNumMAX);
-        float realAddWater = WaterDropMassNum - tempValue;
+        Vector3 targetScale = Vector3.one * Mathf.Lerp(.5f, 1f, WaterDropMassNum / waterDropMassNumMAX);
+        float realAddWater = WaterDropMassNum - massBefore;
         m_waterDropMassNum -= realAddWater;
         // Nothing is animated when the slot was already full, since nothing was actually added.
         if (realAddWater > 0)
@@ -181,13 +181,13 @@ public class WaterDrop : MonoBehaviour
                 EffectsManager.GetInstance().PlayAddWaterDropEffect(transform, realAddWater, () =>
                 {
                     LeanTween.cancel(icon.gameObject);
-                    icon.gameObject.LeanScale(tempV, 1.5f).setEaseInOutBounce();
+                    icon.gameObject.LeanScale(targetScale, 1.5f).setEaseInOutBounce();
                 });
             }
             else
             {
                 LeanTween.cancel(icon.gameObject);
-                icon.transform.localScale = tempV;
+                icon.transform.localScale = targetScale;
             }
         }
         return m_waterDropMassNum;

@@ -51,10 +51,10 @@ public class WaterHole : MonoBehaviour
         {
             LeanTween.delayedCall(gameObject, _params.water_consume_interval, () =>
             {
-                float tempWC = GetConsumeWater();
-                if (_params.water_pool >= tempWC)
+                float consumption = GetConsumeWater();
+                if (_params.water_pool >= consumption)
                 {
-                    _params.water_pool = _params.water_pool - tempWC;
+                    _params.water_pool = _params.water_pool - consumption;
                 }
                 else
                 {
@@ -81,12 +81,12 @@ public class WaterHole : MonoBehaviour
         });
     }
 
-    public void SetData(float _num)
+    public void SetData(float waterNum)
     {
-        numText.text = Constant.WaterNumFormat((decimal)_num);
-        value = _num;
+        numText.text = Constant.WaterNumFormat((decimal)waterNum);
+        value = waterNum;
         // Apples stop growing as soon as the pool cannot cover a single interval's use.
-        if (GetConsumeWater() > _num)
+        if (GetConsumeWater() > waterNum)
         {
             GameMain.GetInstance().StopGrowAllApples();
         }
@@ -95,25 +95,25 @@ public class WaterHole : MonoBehaviour
             GameMain.GetInstance().StartGrowAllApples();
         }
 
-        if (GetConsumeWater() > _num)
+        if (GetConsumeWater() > waterNum)
         {
-            ShowTips3();
+            ShowNoWaterTips();
         }
-        else if (!GameMain.GetInstance().HasWaterForApplesGrow()&&_num!=0)
+        else if (!GameMain.GetInstance().HasWaterForApplesGrow()&&waterNum!=0)
         {
             Constant.CountDownTimer(infoText.gameObject, GetWaterRemainingUseTime(), (float s) => {
                 infoText.text = "水滴不足！\n" + Constant.FormatTime(s) + "后停止生长";
                 if (s <= 0) {
-                    ShowTips3();
+                    ShowNoWaterTips();
                 }
             }, true);
-        } else if (GameMain.GetInstance().HasWaterDrop() && _num != 0)
+        } else if (GameMain.GetInstance().HasWaterDrop() && waterNum != 0)
         {
             Constant.CountDownTimer(infoText.gameObject, GetWaterRemainingUseTime(), (float s) => {
-                infoText.text = "水滴剩余：" + Constant.WaterNumFormat((decimal)_num)  + "\n剩余可用：" + Constant.FormatTime(s);
+                infoText.text = "水滴剩余：" + Constant.WaterNumFormat((decimal)waterNum)  + "\n剩余可用：" + Constant.FormatTime(s);
                 if (s <= 0)
                 {
-                    ShowTips3();
+                    ShowNoWaterTips();
                 }
             } ,true);
         }
@@ -121,7 +121,7 @@ public class WaterHole : MonoBehaviour
         {
            gameObject.GetComponent<Image>().sprite = WaterHoleSArray[2];
         }
-        else if (_num <= 0)
+        else if (waterNum <= 0)
         {
             gameObject.GetComponent<Image>().sprite = WaterHoleSArray[0];
         }
@@ -134,7 +134,7 @@ public class WaterHole : MonoBehaviour
     }
 
 
-    public void ShowTips3()
+    public void ShowNoWaterTips()
     {
         infoText.text = "水滴不足！\n请收集水滴！";
     }

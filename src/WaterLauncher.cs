@@ -45,7 +45,7 @@ public class WaterLauncher : MonoBehaviour
         });
         
     }
-    WaterDrop lastTempWD;
+    WaterDrop lastFreeDrop;
 
     public void CloseWaterBubbleTips()
     {
@@ -58,12 +58,12 @@ public class WaterLauncher : MonoBehaviour
 
     void CreateWater()
     {
-        WaterDrop tempWD = GameMain.GetInstance().GetWaterdropDefault();
+        WaterDrop freeDrop = GameMain.GetInstance().GetWaterdropDefault();
         // The "full" bubble is only shown after a fill attempt has already run, or on a fast load,
         // and only one bubble is created.
-        if (lastTempWD != null || _params.isFastLoad)
+        if (lastFreeDrop != null || _params.isFastLoad)
         {
-            if (tempWD == null )
+            if (freeDrop == null )
             {
                 Vector3 pos = GameMain.GetInstance().waterDrop[1].transform.localPosition + new Vector3(0, 100, 0); ;
                 if (waterBubbleTips == null)
@@ -72,14 +72,14 @@ public class WaterLauncher : MonoBehaviour
                 }
             }
         }
-        lastTempWD = tempWD;
+        lastFreeDrop = freeDrop;
 
         // When every slot is full, generation stops; StartContinuaCreateWater has to be called
         // again to resume it.
-        if (tempWD == null)
+        if (freeDrop == null)
         {
             StopContinuaCreateWater();
-        } else if (_params.water_day_capacity - _params.water_day_count >= _params.waterGainBase && tempWD != null)
+        } else if (_params.water_day_capacity - _params.water_day_count >= _params.waterGainBase && freeDrop != null)
         {
             _params.water_day_count += _params.waterGainBase;
             GameMain.GetInstance().AddWaterDrop(_params.waterGainBase);
