@@ -234,17 +234,17 @@ public static class Constant
     {
         hex = hex.Replace("0x", ""); //in case the string is formatted 0xFFFFFF
         hex = hex.Replace("#", ""); //in case the string is formatted #FFFFFF
-        float alpha = 255.0f;
-        float nor = 255.0f / alpha;
+        float maxByte = 255.0f;
+        float alpha = 255.0f / maxByte;
         //normalization
-        float br = byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber) / alpha;
-        float bg = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber) / alpha;
-        float bb = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber) / alpha;
+        float br = byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber) / maxByte;
+        float bg = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber) / maxByte;
+        float bb = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber) / maxByte;
         if (hex.Length == 8)
         {
-            nor = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber) / alpha;
+            alpha = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber) / maxByte;
         }
-        return new Color(br, bg, bb, nor);
+        return new Color(br, bg, bb, alpha);
     }
     //时间戳 转为 时间
     public static DateTime TimeStampToDateTime(string timeStamp)
