@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Issue 3's jobs from launch to the water pool, driven through the player; the error table is a public
+// The jobs from launch to the water pool, driven through the player; the error table is a public
 // call, so it runs in process (hence the collection).
 [Collection("in-process")]
 public class LaunchJobsTests

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Issue 3's orchard jobs (apples, accelerate, cask, market, weeding, how to play, toasts), driven through the player.
+// The orchard jobs (apples, accelerate, cask, market, weeding, how to play, toasts), driven through the player.
 // Where a job needs a state that takes hours of play (baskets used up, uses past the free ones, a weed about to
 // regrow), the server's saved player is set to it between starts, as another phone would have left it.
 public class OrchardJobsTests
